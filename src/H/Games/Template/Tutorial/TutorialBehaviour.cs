@@ -1,0 +1,157 @@
+using System.Collections;
+using System.Collections.Generic;
+using DG.Tweening;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace H.Games.Template.Tutorial
+{
+    [RequireComponent(typeof(Animation))]
+    public class TutorialBehaviour : MonoBehaviour
+    {
+        [SerializeField] private TextMeshProUGUI text;
+        [SerializeField] private float fadeTime = .5f;
+        [SerializeField] private List<MaskableGraphic> tutorialComponents;
+
+        private bool isActive;
+
+        private Animation anim;
+        private Sequence fadeSequence;
+
+        /// <summary>
+        /// Without an Animation the hint hides itself, because PlayAnimationUnscaled needs one.
+        /// </summary>
+        private void Awake()
+        {
+            anim = GetComponent<Animation>();
+            if (anim == null)
+            {
+                gameObject.SetActive(false);
+            }
+        }
+
+        /// <summary>
+        /// The alpha must come back first, because FadeIn tweens from 0 to the graphic's current
+        /// alpha and would stay invisible otherwise.
+        /// </summary>
+        private void OnEnable()
+        {
+            ResetGraphicAlpha();
+            SetHandActive(true);
+        }
+
+        /// <summary>
+        /// This method resets the alpha to 1. Because on enable, the alpha value is set to 0.
+        /// </summary>
+        private void ResetGraphicAlpha()
+        {
+            foreach (var graphic in tutorialComponents)
+            {
+                // Adding 1 to alpha takes it to 1 or more from any value, and Color clamps it when
+                // it is used.
+                graphic.color += new Color(0, 0, 0, 1);
+            }
+        }
+
+        /// <summary>
+        /// With true the object is shown and faded in. With false it fades out and only turns
+        /// itself off when the fade ends.
+        /// </summary>
+        public void SetHandActive(bool active)
+        {
+            isActive = active;
+            if (active)
+            {
+                gameObject.SetActive(true);
+                FadeIn();
+                return;
+            }
+
+            FadeOut();
+        }
+
+        public bool IsActive()
+        {
+            return isActive;
+        }
+
+        public void SetText(string message)
+        {
+            text.text = message;
+        }
+
+        private void FadeIn()
+        {
+            Fade(true, Play);
+        }
+
+        private void FadeOut()
+        {
+            Fade(false, Deactivate);
+        }
+
+        private void Fade(bool fadeIn, TweenCallback onComplete = null)
+        {
+            // Passing true to Kill completes the old fade and runs its callback before the new one
+            // starts, so an interrupted fade-out still turns the object off.
+            fadeSequence.Kill(true);
+            fadeSequence = DOTween.Sequence();
+            // The sequence ignores time scale so it still runs while the game is paused.
+            fadeSequence.SetUpdate(true);
+            foreach (var graphic in tutorialComponents)
+            {
+                if (fadeIn)
+                {
+                    // With From the graphic starts at alpha 0 and fades to its current alpha.
+                    fadeSequence.Join(graphic.DOFade(0, fadeTime).From());
+                    continue;
+                }
+
+                fadeSequence.Join(graphic.DOFade(0, fadeTime));
+            }
+
+            fadeSequence.OnComplete(onComplete);
+            fadeSequence.Play();
+        }
+
+        private void Deactivate()
+        {
+            gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// Because animation class uses normal Time.deltaTime, it is not working when timeScale set to 0. Because when
+        /// tutorial opens, game will pause. For that reason, this method is used for animating with Time.unscaledDeltaTime
+        /// </summary>
+        private void Play()
+        {
+            StartCoroutine(PlayAnimationUnscaled());
+        }
+
+        private IEnumerator PlayAnimationUnscaled()
+        {
+            anim.Play();
+            float currentTime = 0;
+            float clipLength = anim.clip.length;
+            AnimationState animationState = anim[anim.clip.name];
+            // The loop ends when the clip stops or the hint is turned off. Once the hint is turned
+            // off the animation stops on the next frame.
+            while (anim.isPlaying && isActive)
+            {
+                currentTime = Mathf.Min(clipLength, currentTime + Time.unscaledDeltaTime);
+                float step = currentTime / clipLength;
+                animationState.normalizedTime = step;
+                // Only looping clips start again from zero. Other clips stay at their end.
+                if (currentTime >= clipLength && animationState.wrapMode == WrapMode.Loop)
+                {
+                    currentTime = 0;
+                }
+
+                yield return new WaitForEndOfFrame();
+            }
+
+            anim.Stop();
+        }
+    }
+}

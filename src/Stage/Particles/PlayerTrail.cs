@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace RopeSwinger.Stage.Particles
+{
+    /// <summary>
+    /// Uses the Particle lifetime and has no behaviour of its own.
+    /// </summary>
+    public class PlayerTrail : Particle
+    {
+    }
+}
