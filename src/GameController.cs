@@ -255,7 +255,7 @@ namespace RopeSwinger
             player.PrepareForNextLevel();
             player.ResetCollectedCoins();
 
-            uiContext.HideWindow(hard: true);
+            uiContext.HideWindow(instantly: true);
             uiContext.SetLevelText(currentLevel);
             uiContext.SetLevelProgressFill(0);
             uiContext.SetLevelProgressGroupAlpha(1, 0);

@@ -58,7 +58,7 @@ namespace RopeSwinger.UI
             summaryWindow.AnimateShow();
         }
 
-        public void HideWindow(bool instantly)
+        public void HideWindow(bool instantly = false)
         {
             // The hide animation starts even when instantly is true; only the deactivation does
             // not wait for it.

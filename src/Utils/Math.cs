@@ -5,7 +5,7 @@ namespace RopeSwinger.Utils
 {
     public static class Math
     {
-        public static Vector2 GetVec2FromAngle(float angle)
+        public static Vector2 GetVec2FromAngle(this float angle)
         {
             // Angle is in degrees; 0 gives (1, 0) and 90 gives (0, 1).
             angle *= Mathf.Deg2Rad;

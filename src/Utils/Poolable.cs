@@ -8,7 +8,7 @@ namespace RopeSwinger.Utils
         /// <summary>
         /// The empty default handler lets OnDisable raise the event with no subscribers.
         /// </summary>
-        public event Action OnDisabled = delegate { };
+        public event System.Action OnDisabled = delegate { };
         private void OnDisable() => OnDisabled();
     }
 }

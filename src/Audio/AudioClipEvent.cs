@@ -1,0 +1,12 @@
+namespace RopeSwinger.Audio
+{
+    public enum AudioClipEvent
+    {
+        LevelFinish,
+        LetterQuestCollected,
+        PlayerDeath,
+        RopeAttached,
+        CoinCollected,
+        SuperCoinCollected
+    }
+}

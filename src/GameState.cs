@@ -1,0 +1,12 @@
+namespace RopeSwinger
+{
+    public enum GameState
+    {
+        MenuIdle,
+        Gameplay,
+        GameOver,
+        FinishAnimation,
+        LevelSummary,
+        Pause
+    }
+}

@@ -1,0 +1,11 @@
+namespace RopeSwinger
+{
+    public enum PlayerState
+    {
+        None,
+        Idle,
+        Flying,
+        Swinging,
+        Animating
+    }
+}

@@ -1,0 +1,9 @@
+namespace RopeSwinger.Scripts.Misc
+{
+    public enum LevelThemeType
+    {
+        ThemeOne,
+        ThemeTwo,
+        ThemeThree
+    }
+}
