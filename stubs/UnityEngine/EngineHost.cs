@@ -93,6 +93,12 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// Every object of the scene, in the order they were made.
+        /// </summary>
+        public static IEnumerable<GameObject> Objects =>
+            Components.OfType<Transform>().Where(t => !t.destroyed).Select(t => t.gameObject).ToList();
+
+        /// <summary>
         /// Makes an asset, lets the host fill its fields, then runs its OnEnable.
         /// </summary>
         public static T CreateAsset<T>(Action<T> setup) where T : ScriptableObject
@@ -105,11 +111,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Unloads the scene (every enabled script gets OnDisable) and starts a clean world.
+        /// Unloads the scene, as loading it anew would: every enabled script of it gets OnDisable and
+        /// its objects go; objects kept with DontDestroyOnLoad stay. Time and input start over.
         /// </summary>
         public static void Reset()
         {
-            foreach (var b in behaviours.ToArray())
+            bool Kept(Component c) => c.transform.SelfAndAncestors().Any(t => t.gameObject.persistent);
+            var unloaded = Components.Where(c => !Kept(c)).ToList();
+            foreach (var b in unloaded.OfType<Behaviour>())
             {
                 if (b.enableSent)
                 {
@@ -118,14 +127,14 @@ namespace UnityEngine
                 }
             }
 
-            foreach (var c in Components)
+            foreach (var c in unloaded)
             {
                 c.destroyed = true;
                 c.gameObject.destroyed = true;
             }
 
-            Components.Clear();
-            behaviours.Clear();
+            Components.RemoveAll(c => c.destroyed);
+            behaviours.RemoveAll(b => b.destroyed);
             coroutines.Clear();
             invokes.Clear();
             destroyQueue.Clear();

@@ -67,10 +67,12 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// There is one scene, which is never unloaded.
+        /// The object's root outlives the scene when the host starts a new one.
         /// </summary>
         public static void DontDestroyOnLoad(Object target)
         {
+            var gameObject = target as GameObject ?? ((Component)target).gameObject;
+            gameObject.persistent = true;
         }
 
         public static T FindObjectOfType<T>() where T : Object =>
@@ -82,6 +84,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal Transform transformComponent;
         private bool activeSelfFlag = true;
+        internal bool persistent;
 
         public string tag { get; set; } = "Untagged";
 

@@ -137,6 +137,14 @@ namespace UnityEngine
             }
         }
 
+        internal IEnumerable<Transform> SelfAndAncestors()
+        {
+            for (var t = this; !(t is null); t = t.parentTransform)
+            {
+                yield return t;
+            }
+        }
+
         private static float Divide(float value, float by) => by == 0f ? 0f : value / by;
     }
 

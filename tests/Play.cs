@@ -1,0 +1,33 @@
+using System.Linq;
+using RopeSwinger.Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RopeSwinger.Tests
+{
+    /// <summary>
+    /// A fresh run of the example's scene, driven by the example's commands.
+    /// </summary>
+    public sealed class Play
+    {
+        public readonly GameScene Scene;
+        public readonly Runner Runner;
+
+        public Play(string saveFile = null, int seed = 1)
+        {
+            EngineHost.Reset();
+            Random.InitState(seed);
+            Scene = GameScene.Build(saveFile);
+            Runner = new Runner(Scene);
+        }
+
+        /// <summary>
+        /// Runs the commands; returns the last block printed.
+        /// </summary>
+        public string Do(params string[] commands) => commands.Select(Runner.Run).Last();
+
+        public Vector2 PlayerPosition => Scene.Player.GetBodyPosition();
+    }
+}
