@@ -188,6 +188,7 @@ namespace RopeSwinger.Example
             var graphic = found.GetComponent<Graphic>();
             if (graphic != null)
             {
+                text.Append((graphic as Image)?.sprite != null ? $", sprite {((Image)graphic).sprite.name}" : "");
                 text.Append($", colour {graphic.color}");
             }
 
@@ -203,7 +204,7 @@ namespace RopeSwinger.Example
                 text.Append($", size {box.size}");
             }
 
-            foreach (var particles in found.transform.GetComponentsInChildren<ParticleSystem>())
+            foreach (var particles in found.transform.GetComponentsInChildren<ParticleSystem>().Where(p => p.transform == found.transform || p.transform.parent == found.transform))
             {
                 var start = particles.main.startColor;
                 text.Append($", {particles.name} start colours {start.colorMin} to {start.colorMax}");
