@@ -413,11 +413,11 @@ namespace RopeSwinger
             SaveController.SetLevelStreak(levelStreak);
 
             int nextLevel = SaveController.GetLevelNumber() + 1;
-            // The death count is read before the strains are removed below, so it still holds this
+            // The death count is read before ResetSaveState below clears it, so it still holds this
             // level's deaths.
             uiContext.DisplayWindow(player.GetCollectedCoins(), 
                                     stage.GetTotalCoins(), 
-                                    playerDeathStrainsEntity.GetDeathCount(),                 
+                                    SaveController.GetPlayerDeathsAtCurrentLevel(),                 
                                     (int)(Time.time - startTimestamp));
 
             playerDeathStrainsEntity.RemoveAllStrainsFromMap();
