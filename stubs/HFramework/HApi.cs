@@ -90,6 +90,7 @@ namespace HFramework.API
             {
                 State.CustomSave = JsonSerializer.Serialize(save, Json);
                 Store();
+                Tell("HApi SetCustomSave");
             }
 
             /// <summary>
