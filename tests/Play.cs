@@ -1,4 +1,3 @@
-using System.Linq;
 using RopeSwinger.Example;
 using UnityEngine;
 using Xunit;
@@ -26,7 +25,16 @@ namespace RopeSwinger.Tests
         /// <summary>
         /// Runs the commands; returns the last block printed.
         /// </summary>
-        public string Do(params string[] commands) => commands.Select(Runner.Run).Last();
+        public string Do(params string[] commands)
+        {
+            string block = null;
+            foreach (var command in commands)
+            {
+                block = Runner.Run(command);
+            }
+
+            return block;
+        }
 
         public Vector2 PlayerPosition => Scene.Player.GetBodyPosition();
     }
