@@ -313,7 +313,7 @@ namespace RopeSwinger.Stage
                                                 .Where(presetView => presetView != null)
                                                 .ToList();
             LevelView levelView = ScriptableObject.CreateInstance<LevelView>();
-            levelView.LevelNumber = SaveController.GetLevelNumber();
+            levelView.LevelNumber = level.LevelNumber;
             levelView.Presets = presets;
             levelView.DifficultyLevel = SaveController.GetLastLevelDifficulty();
             PlaceNewLevel(levelView);
