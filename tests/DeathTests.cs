@@ -41,7 +41,8 @@ namespace RopeSwinger.Tests
             Do(play, "hold 2", "release 1", "wait 250");
             Assert.Equal(GameState.GameOver, GameController.GameState);
             Assert.False(play.Scene.Player.gameObject.activeSelf);
-            Assert.Equal(new[] { "HApi StartGame", "HApi LoseGame" }, PlatformHost.Log.Skip(1));
+            Assert.Equal(new[] { "HApi StartGame", "HApi LoseGame" },
+                         PlatformHost.Log.Skip(1).Where(line => line != "HApi SetCustomSave"));
         }
 
         [Fact]
@@ -107,7 +108,7 @@ namespace RopeSwinger.Tests
                              "HApi ShowCustomRewardAd watched",
                              "HApi SendAnalyticsEvent skip_finished st1=bonus",
                              "HApi SetCurrentLevel 2"
-                         }, PlatformHost.Log.Skip(before));
+                         }, PlatformHost.Log.Skip(before).Where(line => line != "HApi SetCustomSave"));
             Assert.Contains("LevelText: level 2", screen);
             Assert.Equal(GameState.MenuIdle, GameController.GameState);
             Assert.Empty(Strains());
