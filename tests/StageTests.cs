@@ -56,10 +56,19 @@ namespace RopeSwinger.Tests
             Assert.Single(names, name => name == "Ledge" || name == "Pillar");
             var placed = names.Select((name, i) => $"{name} {16 * (i + 1)}");
             Assert.Equal(placed.Prepend("Start 0").Append("Finish 64"), Presets());
-            Assert.All(Objects<PresetView>(), preset => Assert.Equal(0f, preset.transform.position.y));
-            Assert.Equal("(63.00, -6.00, 0.00)", Active("FinishLine").transform.position.ToString());
-            Assert.Equal(new Vector2(1, 12), Active("FinishLine").GetComponent<BoxCollider2D>().size);
-            Assert.Equal("(67.00, -6.00, 0.00)", Active("Vortex").transform.position.ToString());
+            // Each entrance row lies on the previous exit row; after a Gate the level climbs a row.
+            var views = Objects<PresetView>().OrderBy(preset => preset.transform.position.x).ToArray();
+            for (int i = 1; i < views.Length; i++)
+            {
+                Assert.Equal(views[i - 1].ExitPosition.y - views[i - 1].transform.position.y,
+                             views[i].EntrancePosition.y - views[i].transform.position.y);
+            }
+
+            var last = views[views.Length - 2];
+            float exitY = last.transform.position.y - last.ExitPosition.y;
+            Assert.Equal(new Vector3(63, exitY - 4), Active("FinishLine").transform.position);
+            Assert.Equal(new Vector2(1, 13), Active("FinishLine").GetComponent<BoxCollider2D>().size);
+            Assert.Equal(new Vector3(67, exitY - 4), Active("Vortex").transform.position);
         }
 
         [Fact]
