@@ -38,7 +38,7 @@ namespace RopeSwinger.Tests
             Assert.DoesNotContain("HApi LoseGame", PlatformHost.Log);
 
             // A touch while dead starts nothing; the loss is reported once the idle time is over.
-            Do(play, "hold 2", "release 1", "wait 250");
+            play.Do("hold 2", "release 1", "wait 250");
             Assert.Equal(GameState.GameOver, GameController.GameState);
             Assert.False(play.Scene.Player.gameObject.activeSelf);
             Assert.Equal(new[] { "HApi StartGame", "HApi LoseGame" },
@@ -50,11 +50,11 @@ namespace RopeSwinger.Tests
         {
             var play = Resume(new GameSave { LevelStreak = 3, LastScore = 5 });
             // Swings into the Hollow, past the respawn point (32, -6), and falls to the floor.
-            var dead = Do(play, "hold 60", "release 45", "hold 45", "release 300");
+            var dead = play.Do("hold 60", "release 45", "hold 45", "release 300");
             Assert.Equal(GameState.GameOver, GameController.GameState);
             Assert.InRange(play.PlayerPosition.x, 33f, 47f);
 
-            var screen = Do(play, "continue");
+            var screen = play.Do("continue");
             Assert.Equal(GameState.MenuIdle, GameController.GameState);
             Assert.True(play.Scene.Player.gameObject.activeSelf);
             Assert.Equal(new Vector2(32f, -1.5f), (Vector2)play.Scene.Player.transform.parent.position);
@@ -64,7 +64,7 @@ namespace RopeSwinger.Tests
             Assert.Contains(dead.Split('\n').Single(line => line.Contains("ScoreText")), screen);
             Assert.Contains("LevelText: level 1", screen);
 
-            Do(play, "hold 5");
+            play.Do("hold 5");
             Assert.Equal(GameState.Gameplay, GameController.GameState);
             Assert.Equal(2, PlatformHost.Log.Count(line => line == "HApi StartGame"));
         }
@@ -83,7 +83,7 @@ namespace RopeSwinger.Tests
             Assert.True(play.Scene.SkipButton.gameObject.activeSelf);
             Assert.Contains("HApi SendAnalyticsEvent skip_enabled st1=bonus", PlatformHost.Log);
 
-            Do(play, "hold 2", "wait 30");
+            play.Do("hold 2", "wait 30");
             Assert.False(play.Scene.SkipButton.gameObject.activeSelf);
         }
 
@@ -95,13 +95,13 @@ namespace RopeSwinger.Tests
                 CurrentLevelDeaths = 2,
                 DeathStrainPositions = { new Vector2(10f, -10f), new Vector2(20f, -10f) }
             });
-            Do(play, "ad-closed", "skip");
+            play.Do("ad-closed", "skip");
             Assert.Equal("HApi ShowCustomRewardAd closed early", PlatformHost.Log.Last());
             Assert.Equal(2, Strains().Count);
             Assert.Equal((0, 2), (Saved().CurrentLevel, Saved().CurrentLevelDeaths));
 
             int before = PlatformHost.Log.Count;
-            var screen = Do(play, "skip");
+            var screen = play.Do("skip");
             Assert.Equal(new[]
                          {
                              "HApi SendAnalyticsEvent skip_clicked st1=bonus st3=menu skip_video_available=True",
@@ -124,12 +124,12 @@ namespace RopeSwinger.Tests
         public void ASecondCollisionInTheSameStepDiesAndReportsOnlyOnce()
         {
             var play = new Play();
-            Do(play, "hold 3");
+            play.Do("hold 3");
             var sounds = Output(() =>
             {
                 GameEvents.ObstacleCollision.Invoke();
                 GameEvents.ObstacleCollision.Invoke();
-                Do(play, "release 1", "wait 250");
+                play.Do("release 1", "wait 250");
             });
 
             Assert.Single(sounds.Split('\n'), line => line.Trim() == "Sound PlayerDeath");
@@ -148,7 +148,7 @@ namespace RopeSwinger.Tests
             var first = play.PlayerPosition;
             // No respawn point lies left of this death, so the continue takes the first, (16, -6).
             Assert.True(first.x < 16f);
-            Do(play, "continue");
+            play.Do("continue");
             Assert.Equal(new Vector2(16f, -1.5f), (Vector2)play.Scene.Player.transform.parent.position);
             FallToDeath(play);
             var second = play.PlayerPosition;
@@ -177,28 +177,15 @@ namespace RopeSwinger.Tests
         /// </summary>
         private static void FallToDeath(Play play)
         {
-            Do(play, "hold 3", "release 1");
+            play.Do("hold 3", "release 1");
             for (int frame = 0; frame < 500 && GameController.GameState == GameState.Gameplay; frame++)
             {
-                Do(play, "wait 1");
+                play.Do("wait 1");
             }
 
             Assert.Equal(GameState.GameOver, GameController.GameState);
         }
 
-        /// <summary>
-        /// Runs each command in turn (Play.Do runs only the last of several); returns the last block.
-        /// </summary>
-        private static string Do(Play play, params string[] commands)
-        {
-            string screen = null;
-            foreach (var command in commands)
-            {
-                screen = play.Runner.Run(command);
-            }
-
-            return screen;
-        }
 
         private static GameSave Saved() => HApi.Gameplay.GetCustomSave<GameSave>();
 

@@ -81,7 +81,7 @@ namespace RopeSwinger.Tests
                 Assert.Contains("LevelText: level 1", play.Do("show"));
                 TutorialWindowOnLevelSix(play, true);
                 TutorialWindowOnLevelSix(play, true);
-                Assert.Contains("| GameOver |", Do(play, "load 2", "hold 5", "wait 300"));
+                Assert.Contains("| GameOver |", play.Do("load 2", "hold 5", "wait 300"));
                 var presets = Presets();
                 var stain = Active("DeathStain(Clone)").transform.position.ToString();
 
@@ -234,23 +234,10 @@ namespace RopeSwinger.Tests
         {
             play.Do("load 6");
             Assert.Equal(shows, Active("TutorialWindow") != null);
-            Do(play, "wait 110", "ok", "wait 30");
+            play.Do("wait 110", "ok", "wait 30");
             Assert.Null(Active("TutorialWindow"));
         }
 
-        /// <summary>
-        /// Runs each command in turn (Play.Do runs only the last of several); returns the last block.
-        /// </summary>
-        private static string Do(Play play, params string[] commands)
-        {
-            string screen = null;
-            foreach (var command in commands)
-            {
-                screen = play.Do(command);
-            }
-
-            return screen;
-        }
 
         /// <summary>
         /// What the commands print, the lines printed while the frames run included.
@@ -262,7 +249,7 @@ namespace RopeSwinger.Tests
             Console.SetOut(output);
             try
             {
-                Do(play, commands);
+                play.Do(commands);
             }
             finally
             {

@@ -56,17 +56,17 @@ namespace RopeSwinger.Tests
         {
             var play = new Play();
             var idle = play.PlayerPosition;
-            Assert.Contains("| Pause |", Do(play, "pause", "wait 20", "hold 5", "release 5"));
+            Assert.Contains("| Pause |", play.Do("pause", "wait 20", "hold 5", "release 5"));
             Assert.Equal(idle, play.PlayerPosition);
             Assert.Equal(2, Line(play).Length);
             Assert.DoesNotContain("HApi StartGame", PlatformHost.Log);
             Assert.Contains("| MenuIdle |", play.Do("resume"));
 
-            Do(play, "hold 10", "pause", "pause");
+            play.Do("hold 10", "pause", "pause");
             var flying = play.PlayerPosition;
             play.Do("wait 20");
             Assert.Equal(flying, play.PlayerPosition);
-            Assert.Contains("| Gameplay |", Do(play, "resume", "wait 5"));
+            Assert.Contains("| Gameplay |", play.Do("resume", "wait 5"));
             Assert.NotEqual(flying, play.PlayerPosition);
         }
 
@@ -82,21 +82,21 @@ namespace RopeSwinger.Tests
                 Assert.Equal(0.25f, Time.timeScale);
                 play.Do("release 1");
                 Assert.Equal(1f, Time.timeScale);
-                Do(play, "wait 63", "hold 70", "release 63");
+                play.Do("wait 63", "hold 70", "release 63");
                 Assert.False(SaveController.IsTutorialPassed());
                 play.Do("hold 2");
                 Assert.True(SaveController.IsTutorialPassed());
 
                 // A later run: the hand still fades in and plays on unscaled time, but no hint comes.
                 play = new Play(save);
-                Assert.Contains("| Pause |", Do(play, "pause", "wait 40"));
+                Assert.Contains("| Pause |", play.Do("pause", "wait 40"));
                 Assert.True(Find<TextMeshProUGUI>("TutorialText").color.a >= 1f);
                 Assert.True(Find<Animation>("TutorialHand")["tap"].normalizedTime > 0f);
-                Assert.DoesNotContain("TutorialText", Do(play, "resume", "hold 80"));
+                Assert.DoesNotContain("TutorialText", play.Do("resume", "hold 80"));
                 Assert.Equal(1f, Time.timeScale);
 
-                Assert.Contains("TutorialWindowText", Do(play, "load 6", "wait 100"));
-                Assert.DoesNotContain("TutorialWindowText", Do(play, "ok", "wait 30"));
+                Assert.Contains("TutorialWindowText", play.Do("load 6", "wait 100"));
+                Assert.DoesNotContain("TutorialWindowText", play.Do("ok", "wait 30"));
             }
             finally
             {
@@ -132,7 +132,7 @@ namespace RopeSwinger.Tests
         public void TouchesOutsideTheSafeAreaOrOnTheUiStartNothing()
         {
             var play = new Play();
-            var screen = Do(play, "hold 2 540 40", "release 2", "hold 2 540 1900", "release 2", "hold 2 980 200", "release 2");
+            var screen = play.Do("hold 2 540 40", "release 2", "hold 2 540 1900", "release 2", "hold 2 980 200", "release 2");
             Assert.Contains("| MenuIdle |", screen);
             Assert.DoesNotContain("HApi StartGame", PlatformHost.Log);
 
@@ -152,19 +152,6 @@ namespace RopeSwinger.Tests
 
         // ############################ HELPERS #######################################
 
-        /// <summary>
-        /// Runs the commands one by one; returns the last block printed.
-        /// </summary>
-        private static string Do(Play play, params string[] commands)
-        {
-            var screen = "";
-            foreach (var command in commands)
-            {
-                screen = play.Runner.Run(command);
-            }
-
-            return screen;
-        }
 
         private static T Find<T>(string name) where T : Component =>
             EngineHost.Objects.First(o => o.name == name).GetComponent<T>();
