@@ -186,7 +186,6 @@ namespace RopeSwinger.Tests
             Assert.Equal(GameState.GameOver, GameController.GameState);
         }
 
-
         private static GameSave Saved() => HApi.Gameplay.GetCustomSave<GameSave>();
 
         private static List<Vector2> Active(string name) =>

@@ -238,7 +238,6 @@ namespace RopeSwinger.Tests
             Assert.Null(Active("TutorialWindow"));
         }
 
-
         /// <summary>
         /// What the commands print, the lines printed while the frames run included.
         /// </summary>

@@ -152,7 +152,6 @@ namespace RopeSwinger.Tests
 
         // ############################ HELPERS #######################################
 
-
         private static T Find<T>(string name) where T : Component =>
             EngineHost.Objects.First(o => o.name == name).GetComponent<T>();
 
