@@ -25,6 +25,7 @@ namespace RopeSwinger
         {
             // Set in world space, unlike the pool's anchored offset.
             rect.position = pos;
+            effectText.color = new Color(color.r, color.g, color.b, effectText.color.a);
             effectText.text = sentences.GetRandom();
             sequence = DOTween.Sequence();
             sequence.Insert(0, effectText.DOFade(1, fadeInTime));

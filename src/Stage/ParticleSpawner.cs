@@ -57,7 +57,7 @@ namespace RopeSwinger.Stage
                     signY *= -1;
                 }
 
-                float xRand = Random.Range(spawnReference.position.x, World.Instance.Bounds.size.x / 2);
+                float xRand = Random.Range(-World.Instance.Bounds.size.x / 2, World.Instance.Bounds.size.x / 2);
 
                 pos.x += xRand * offset;
                 // Y is half the world height scaled by offset, above or below the reference.
