@@ -16,8 +16,6 @@ namespace RopeSwinger.Tests
     {
         private static readonly Color Yellow = new Color(1, 1, 0), Orange = new Color(1, 0.5f, 0), Red = new Color(1, 0, 0);
 
-        private static void Run(Play play, params string[] commands) => commands.ToList().ForEach(command => play.Do(command));
-
         private static GameObject Find(string name) =>
             EngineHost.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
 
@@ -40,12 +38,12 @@ namespace RopeSwinger.Tests
             play.Do("wait 10");
             Assert.Equal(arrows[(lit + 1) % 4], arrows.Single(a => a.color.a > 0f));
 
-            Run(play, "wait 7", "hold 60", "release 45");
+            play.Do("wait 7", "hold 60", "release 45");
             Assert.DoesNotContain(EngineHost.Objects, o => o.name == "Coin" && o.activeInHierarchy && o.transform.position.x == 20);
             Assert.Equal(new Vector3(20, -5), Find("CoinParticle(Clone)").transform.position);
             Assert.Equal("1", Label("ScoreText").text);
 
-            Run(play, "wait 310", "continue", "hold 40", "release 45", "hold 45");
+            play.Do("wait 310", "continue", "hold 40", "release 45", "hold 45");
             play.Do("release 3");
             Assert.Null(Find("SuperCoin"));
             Assert.Equal(("9", "+5"), (Label("ScoreText").text, Label("CounterText").text));
@@ -64,11 +62,11 @@ namespace RopeSwinger.Tests
             File.Delete(save);
             var play = new Play(save);
             Assert.Equal("", Label("BestScoreText").text);
-            Run(play, "wait 25", "hold 60", "release 45", "finish", "wait 110");
+            play.Do("wait 25", "hold 60", "release 45", "finish", "wait 110");
 
             play = new Play(save);
             Assert.Contains("BestScoreText: Best " + HApi.Gameplay.GetBestScore(), play.Do("show"));
-            Run(play, "hold 10", "release 100");
+            play.Do("hold 10", "release 100");
             File.Delete(save);
             Assert.Equal(0f, Label("BestScoreText").color.a);
         }
@@ -77,7 +75,7 @@ namespace RopeSwinger.Tests
         public void CoinStreakFlashesAWordThenCounts()
         {
             var play = new Play();
-            Run(play, "wait 25", "hold 1", "release 1");
+            play.Do("wait 25", "hold 1", "release 1");
             var body = play.Scene.Player.GetComponent<PlayerBody>();
             var coins = new[] { new Vector2(20, -5), new Vector2(22, -5), new Vector2(24, -5), new Vector2(36, -8) };
             for (int i = 0; i < coins.Length; i++)
@@ -99,20 +97,20 @@ namespace RopeSwinger.Tests
         public void NearMissShowsAtTheNearestWall()
         {
             var play = new Play();
-            Run(play, "wait 25", "hold 60", "release 20");
+            play.Do("wait 25", "hold 60", "release 20");
             var first = Label("NearMissText0");
             Assert.Contains(first.text, new[] { "close one!", "near miss!", "phew!" });
             Assert.Equal(0f, first.transform.position.y, 2);
             Assert.Equal(Yellow, Rgb(first.color));
 
-            Run(play, "wait 310", "continue");
+            play.Do("wait 310", "continue");
             var views = Enumerable.Range(0, 3).Select(i => Label("NearMissText" + i)).ToList();
             Assert.Equal(new[] { Yellow, Orange, Red }, views.Select(v => Rgb(v.color)).OrderBy(c => -c.g));
             Assert.All(views, v => Assert.Equal(-11f, v.transform.position.y, 2));
 
             play.Do("key A 1");
             Assert.DoesNotContain(views, v => v.transform.position == Vector3.zero);
-            Run(play, "wait 170", "key A 1");
+            play.Do("wait 170", "key A 1");
             Assert.Contains(views, v => v.transform.position == Vector3.zero);
         }
 
@@ -151,7 +149,7 @@ namespace RopeSwinger.Tests
             Assert.Equal(2f * Time.deltaTime, (drifting.position - from).magnitude, 3);
             Assert.Equal(-0.5f * Time.time, Find("Wave").transform.localPosition.x, 2);
 
-            Run(play, "hold 60", "release 45");
+            play.Do("hold 60", "release 45");
             var cameraY = Camera.main.transform.position.y;
             play.Do("wait 1");
             var foregroundY = Find("Foreground").transform.localPosition.y;
@@ -162,7 +160,7 @@ namespace RopeSwinger.Tests
             Assert.NotNull(Find("DeathParticles(Clone)"));
             Assert.Equal(-0.1f * (Camera.main.transform.position.y - cameraY), Find("Foreground").transform.localPosition.y - foregroundY, 3);
 
-            Run(play, "load 2", "wait 10", "hold 41");
+            play.Do("load 2", "wait 10", "hold 41");
             Assert.NotNull(Find("Start(Clone)"));
             play.Do("release 42");
             Assert.True(Alpha("SonicAir") > 0f && Find("SonicAir").transform.localPosition != Vector3.zero);
@@ -170,7 +168,7 @@ namespace RopeSwinger.Tests
             Assert.Equal((0f, Vector3.zero), (Alpha("SonicAir"), Find("SonicAir").transform.localPosition));
             Assert.Null(Find("Start(Clone)"));
 
-            Run(play, "release 50", "hold 50", "release 46", "hold 47", "release 51");
+            play.Do("release 50", "hold 50", "release 46", "hold 47", "release 51");
             float X(string name) => Find(name).transform.position.x;
             Assert.Equal(12f, X("Background0") - X("Background2"), 2);
             Assert.Equal(12f, X("Background2") - X("Background"), 2);
@@ -182,11 +180,11 @@ namespace RopeSwinger.Tests
         public void DebugKeysFireEffectsOncePerCooldown()
         {
             var play = new Play();
-            Run(play, "wait 25", "key A 1");
+            play.Do("wait 25", "key A 1");
             Assert.Equal(Vector3.zero, Label("NearMissText0").transform.position);
-            Run(play, "wait 25", "key H 1");
+            play.Do("wait 25", "key H 1");
             Assert.True(Alpha("Highlight") > 0f);
-            Run(play, "wait 25", "key C 20");
+            play.Do("wait 25", "key C 20");
             Assert.Equal("+1", Label("CounterText").text);
             play.Do("key C 10");
             Assert.Equal("+2", Label("CounterText").text);
