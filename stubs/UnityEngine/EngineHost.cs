@@ -14,7 +14,7 @@ namespace UnityEngine
         /// <summary>
         /// Real time of one frame.
         /// </summary>
-        public const float FrameTime = 0.02f;
+        private const float FrameTime = 0.02f;
 
         internal static readonly List<Component> Components = new List<Component>();
         private static readonly List<Behaviour> behaviours = new List<Behaviour>();

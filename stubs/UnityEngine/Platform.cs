@@ -29,10 +29,7 @@ namespace UnityEngine
     public enum TouchPhase
     {
         Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Stationary = 2
     }
 
     public struct Touch

@@ -104,12 +104,12 @@ namespace UnityEngine
     public class Gradient
     {
         public GradientColorKey[] colorKeys { get; private set; } = new GradientColorKey[0];
-        public GradientAlphaKey[] alphaKeys { get; private set; } = new GradientAlphaKey[0];
+        private GradientAlphaKey[] alphas = new GradientAlphaKey[0];
 
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {
             this.colorKeys = colorKeys.ToArray();
-            this.alphaKeys = alphaKeys.ToArray();
+            alphas = alphaKeys.ToArray();
         }
     }
 
@@ -191,7 +191,6 @@ namespace UnityEngine
     public enum WrapMode
     {
         Default = 0,
-        Once = 1,
         Loop = 2
     }
 
