@@ -166,13 +166,19 @@ namespace RopeSwinger.Example
         }
 
         /// <summary>
+        /// The object of that name, or a clone of it; the active one first.
+        /// </summary>
+        public static GameObject Find(string name) =>
+            EngineHost.Objects.Where(o => o.name == name || o.name == name + "(Clone)")
+                      .OrderBy(o => o.activeInHierarchy ? 0 : 1).FirstOrDefault();
+
+        /// <summary>
         /// The named object (the active one first): whether it is active, where it is, and what it
         /// shows.
         /// </summary>
         public static string Look(string name)
         {
-            var found = EngineHost.Objects.Where(o => o.name == name || o.name == name + "(Clone)")
-                                  .OrderBy(o => o.activeInHierarchy ? 0 : 1).FirstOrDefault();
+            var found = Find(name);
             if (found == null)
             {
                 return $"{name}: not found";

@@ -15,7 +15,7 @@ namespace RopeSwinger.Tests
     /// </summary>
     public sealed class DeathTests : IDisposable
     {
-        private readonly string saveFile = Path.Combine(Path.GetTempPath(), "death-" + Guid.NewGuid() + ".json");
+        private readonly string saveFile = Play.SaveFile();
 
         public void Dispose() => File.Delete(saveFile);
 

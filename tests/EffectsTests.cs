@@ -16,14 +16,11 @@ namespace RopeSwinger.Tests
     {
         private static readonly Color Yellow = new Color(1, 1, 0), Orange = new Color(1, 0.5f, 0), Red = new Color(1, 0, 0);
 
-        private static GameObject Find(string name) =>
-            EngineHost.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
-
-        private static TextMeshProUGUI Label(string name) => Find(name).GetComponent<TextMeshProUGUI>();
+        private static TextMeshProUGUI Label(string name) => Play.Active(name).GetComponent<TextMeshProUGUI>();
 
         private static Color Rgb(Color color) => new Color(color.r, color.g, color.b);
 
-        private static float Alpha(string name) => Find(name).GetComponent<SpriteRenderer>().color.a;
+        private static float Alpha(string name) => Play.Active(name).GetComponent<SpriteRenderer>().color.a;
 
         [Fact]
         public void CoinsPayAndReachTheSummary()
@@ -33,19 +30,19 @@ namespace RopeSwinger.Tests
             var printed = new StringWriter();
             Console.SetOut(printed);
             play.Do("wait 8");
-            var arrows = Find("SuperCoin").transform.GetComponentsInChildren<SpriteRenderer>().Skip(1).ToList();
+            var arrows = Play.Active("SuperCoin").transform.GetComponentsInChildren<SpriteRenderer>().Skip(1).ToList();
             var lit = arrows.IndexOf(arrows.Single(a => a.color.a > 0f));
             play.Do("wait 10");
             Assert.Equal(arrows[(lit + 1) % 4], arrows.Single(a => a.color.a > 0f));
 
             play.Do("wait 7", "hold 60", "release 45");
             Assert.DoesNotContain(EngineHost.Objects, o => o.name == "Coin" && o.activeInHierarchy && o.transform.position.x == 20);
-            Assert.Equal(new Vector3(20, -5), Find("CoinParticle(Clone)").transform.position);
+            Assert.Equal(new Vector3(20, -5), Play.Active("CoinParticle(Clone)").transform.position);
             Assert.Equal("1", Label("ScoreText").text);
 
             play.Do("wait 310", "continue", "hold 40", "release 45", "hold 45");
             play.Do("release 3");
-            Assert.Null(Find("SuperCoin"));
+            Assert.Null(Play.Active("SuperCoin"));
             Assert.Equal(("9", "+5"), (Label("ScoreText").text, Label("CounterText").text));
             Console.SetOut(console);
             Assert.Contains("HApi AddSoftCurrency 1 (balance 1)\nSound CoinCollected", printed.ToString());
@@ -58,8 +55,7 @@ namespace RopeSwinger.Tests
         [Fact]
         public void BestScoreShowsOnTheNextRun()
         {
-            var save = Path.GetTempFileName();
-            File.Delete(save);
+            var save = Play.SaveFile();
             var play = new Play(save);
             Assert.Equal("", Label("BestScoreText").text);
             play.Do("wait 25", "hold 60", "release 45", "finish", "wait 110");
@@ -118,7 +114,7 @@ namespace RopeSwinger.Tests
         public void AmbientEffectsFollowThePlay()
         {
             var play = new Play();
-            Vector2 Anchored(string name) => Find(name).GetComponent<RectTransform>().anchoredPosition;
+            Vector2 Anchored(string name) => Play.Active(name).GetComponent<RectTransform>().anchoredPosition;
             Assert.Equal((new Vector2(540, 1840 - 80), new Vector2(540, 1100 + 80), new Vector2(0, 80)),
                          (Anchored("TopBar"), Anchored("Counter"), Anchored("NearMissPool")));
 
@@ -147,33 +143,33 @@ namespace RopeSwinger.Tests
             var from = drifting.position;
             play.Do("wait 1");
             Assert.Equal(2f * Time.deltaTime, (drifting.position - from).magnitude, 3);
-            Assert.Equal(-0.5f * Time.time, Find("Wave").transform.localPosition.x, 2);
+            Assert.Equal(-0.5f * Time.time, Play.Active("Wave").transform.localPosition.x, 2);
 
             play.Do("hold 60", "release 45");
             var cameraY = Camera.main.transform.position.y;
             play.Do("wait 1");
-            var foregroundY = Find("Foreground").transform.localPosition.y;
+            var foregroundY = Play.Active("Foreground").transform.localPosition.y;
             play.Do("wait 64");
-            Assert.InRange(Find("DeathStain(Clone)").transform.localScale.x, 0.01f, 0.5f);
+            Assert.InRange(Play.Active("DeathStain(Clone)").transform.localScale.x, 0.01f, 0.5f);
             play.Do("wait 250");
-            Assert.Equal(1f, Find("DeathStain(Clone)").transform.localScale.x, 3);
-            Assert.NotNull(Find("DeathParticles(Clone)"));
-            Assert.Equal(-0.1f * (Camera.main.transform.position.y - cameraY), Find("Foreground").transform.localPosition.y - foregroundY, 3);
+            Assert.Equal(1f, Play.Active("DeathStain(Clone)").transform.localScale.x, 3);
+            Assert.NotNull(Play.Active("DeathParticles(Clone)"));
+            Assert.Equal(-0.1f * (Camera.main.transform.position.y - cameraY), Play.Active("Foreground").transform.localPosition.y - foregroundY, 3);
 
             play.Do("load 2", "wait 10", "hold 41");
-            Assert.NotNull(Find("Start(Clone)"));
+            Assert.NotNull(Play.Active("Start(Clone)"));
             play.Do("release 42");
-            Assert.True(Alpha("SonicAir") > 0f && Find("SonicAir").transform.localPosition != Vector3.zero);
+            Assert.True(Alpha("SonicAir") > 0f && Play.Active("SonicAir").transform.localPosition != Vector3.zero);
             play.Do("hold 37");
-            Assert.Equal((0f, Vector3.zero), (Alpha("SonicAir"), Find("SonicAir").transform.localPosition));
-            Assert.Null(Find("Start(Clone)"));
+            Assert.Equal((0f, Vector3.zero), (Alpha("SonicAir"), Play.Active("SonicAir").transform.localPosition));
+            Assert.Null(Play.Active("Start(Clone)"));
 
             play.Do("release 50", "hold 50", "release 46", "hold 47", "release 51");
-            float X(string name) => Find(name).transform.position.x;
+            float X(string name) => Play.Active(name).transform.position.x;
             Assert.Equal(12f, X("Background0") - X("Background2"), 2);
             Assert.Equal(12f, X("Background2") - X("Background"), 2);
             play.Do("wait 50");
-            Assert.InRange(Find("Trail").GetComponent<TrailRenderer>().startWidth, 0.2f, 0.3f);
+            Assert.InRange(Play.Active("Trail").GetComponent<TrailRenderer>().startWidth, 0.2f, 0.3f);
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace RopeSwinger.Tests
             Assert.NotEqual(rotation, player.transform.rotation.z);
             Assert.True(player.transform.localScale.x < 0.05f);
             Assert.True(player.GetComponent<SpriteRenderer>().color.a < 0.05f);
-            var trail = Find("Trail").GetComponent<TrailRenderer>();
+            var trail = Example.Runner.Find("Trail").GetComponent<TrailRenderer>();
             Assert.True(trail.startColor.a < 0.05f && trail.startWidth < 0.05f);
         }
 
@@ -56,9 +56,9 @@ namespace RopeSwinger.Tests
             }
 
             // The rows pop in after the window shows.
-            Assert.Equal(0f, Find("TimeRow").transform.localScale.x);
+            Assert.Equal(0f, Example.Runner.Find("TimeRow").transform.localScale.x);
             Run(play, "wait 300");
-            Assert.Equal(1f, Find("TimeRow").transform.localScale.x, 2);
+            Assert.Equal(1f, Example.Runner.Find("TimeRow").transform.localScale.x, 2);
             Assert.Equal(1, SaveController.GetLevelNumber());
             Assert.Equal(1, SaveController.GetLevelStreak());
         }
@@ -70,7 +70,7 @@ namespace RopeSwinger.Tests
             Run(play, ToTheLine);
             Until(play, GameState.LevelSummary);
             // The parallax's middle tile moved with the camera; a new level sets it back.
-            var background = Find("Background").transform;
+            var background = Example.Runner.Find("Background").transform;
             Assert.True(background.localPosition.x < -1f);
 
             var screen = Run(play, "next");
@@ -88,19 +88,19 @@ namespace RopeSwinger.Tests
         [Fact]
         public void FinishEndsTheLevelAndLoadClearsTheStainsAndStartsTheLevelAsked()
         {
-            var save = SaveFile();
+            var save = Play.SaveFile();
             try
             {
                 Run(new Play(save), ToADeath);
                 var play = new Play(save);
-                Assert.NotEmpty(Find("DeathStrains").transform.Cast<Transform>());
+                Assert.NotEmpty(Example.Runner.Find("DeathStrains").transform.Cast<Transform>());
                 var screen = Run(play, "load 5");
                 Assert.Contains("LevelText: level 5", screen);
                 Assert.Equal(4, SaveController.GetLevelNumber());
                 Assert.Equal(5, SaveController.GetLevelModel().LevelNumber);
                 Assert.Empty(SaveController.GetPlayerDeathStrains());
                 Assert.Equal(0, SaveController.GetPlayerDeathsAtCurrentLevel());
-                Assert.Empty(Find("DeathStrains").transform.Cast<Transform>());
+                Assert.Empty(Example.Runner.Find("DeathStrains").transform.Cast<Transform>());
 
                 screen = Run(play, "hold 20", "finish");
                 Assert.Equal(GameState.FinishAnimation, GameController.GameState);
@@ -118,7 +118,7 @@ namespace RopeSwinger.Tests
         [Fact]
         public void SkinOneDressesThePlayerItsRopeAndItsDeathAndStaysForTheNextRun()
         {
-            var save = SaveFile();
+            var save = Play.SaveFile();
             try
             {
                 var play = new Play(save);
@@ -146,7 +146,7 @@ namespace RopeSwinger.Tests
         [Fact]
         public void TheBonusGrowsWithTheStreakThatADeathKeepsOnlyThroughAContinue()
         {
-            var save = SaveFile();
+            var save = Play.SaveFile();
             try
             {
                 new Play(save);
@@ -177,7 +177,7 @@ namespace RopeSwinger.Tests
         [Fact]
         public void TheSummaryCountsThisLevelsCoinsAndEveryAttemptSinceItBegan()
         {
-            var save = SaveFile();
+            var save = Play.SaveFile();
             try
             {
                 // A death in an earlier run and one in this run, two coins before it.
@@ -205,7 +205,7 @@ namespace RopeSwinger.Tests
         public void TheShopIconSlidesThroughTheUnlockedSkinsAndWrapsAround()
         {
             var play = new Play();
-            var icon = Find("ShopIconImage").GetComponent<Image>();
+            var icon = Example.Runner.Find("ShopIconImage").GetComponent<Image>();
             // Skin 2 joins skin 0 in the cycle; the icon slides out right and in from the left.
             Run(play, "skin 2", "wait 72");
             Assert.Equal("skin-0", icon.sprite.name);
@@ -253,9 +253,5 @@ namespace RopeSwinger.Tests
 
             return printed;
         }
-
-        private static GameObject Find(string name) => EngineHost.Objects.First(o => o.name == name);
-
-        private static string SaveFile() => Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Linq;
 using RopeSwinger.Example;
 using UnityEngine;
 using Xunit;
@@ -17,7 +20,7 @@ namespace RopeSwinger.Tests
         public Play(string saveFile = null, int seed = 1)
         {
             EngineHost.Reset();
-            Random.InitState(seed);
+            UnityEngine.Random.InitState(seed);
             Scene = GameScene.Build(saveFile);
             Runner = new Runner(Scene);
         }
@@ -37,5 +40,16 @@ namespace RopeSwinger.Tests
         }
 
         public Vector2 PlayerPosition => Scene.Player.GetBodyPosition();
+
+        /// <summary>
+        /// The active object of that name, or null.
+        /// </summary>
+        public static GameObject Active(string name) =>
+            EngineHost.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+
+        /// <summary>
+        /// A path for the platform's save file that does not exist yet.
+        /// </summary>
+        public static string SaveFile() => Path.Combine(Path.GetTempPath(), $"rope-swinger-{Guid.NewGuid()}.json");
     }
 }

@@ -28,8 +28,8 @@ namespace RopeSwinger.Tests
             Assert.Contains("LevelText: level 1", screen);
             Assert.Contains("NextLevelText: 2", screen);
             Assert.Contains("HApi SetCurrentLevel 1", PlatformHost.Log);
-            Assert.Equal("(8.00, -0.50, 0.00)", Active("IdleRope").transform.position.ToString());
-            Assert.Equal(0f, Active("ProgressIndicator").GetComponent<Image>().rectTransform.sizeDelta.x);
+            Assert.Equal("(8.00, -0.50, 0.00)", Play.Active("IdleRope").transform.position.ToString());
+            Assert.Equal(0f, Play.Active("ProgressIndicator").GetComponent<Image>().rectTransform.sizeDelta.x);
             Assert.False(play.Scene.SkipButton.gameObject.activeInHierarchy);
 
             var first = play.PlayerPosition;
@@ -38,8 +38,8 @@ namespace RopeSwinger.Tests
             Assert.Contains("| MenuIdle |", play.Do("wait 25"));
             Assert.NotEqual(first, second);
             Assert.NotEqual(second, play.PlayerPosition);
-            Assert.Equal(5.5f, Vector2.Distance(play.PlayerPosition, Active("IdleRope").transform.position), 2);
-            Assert.Equal(play.PlayerPosition.ToString(), ((Vector2)Active("Main Camera").transform.position).ToString());
+            Assert.Equal(5.5f, Vector2.Distance(play.PlayerPosition, Play.Active("IdleRope").transform.position), 2);
+            Assert.Equal(play.PlayerPosition.ToString(), ((Vector2)Play.Active("Main Camera").transform.position).ToString());
         }
 
         [Fact]
@@ -66,15 +66,15 @@ namespace RopeSwinger.Tests
 
             var last = views[views.Length - 2];
             float exitY = last.transform.position.y - last.ExitPosition.y;
-            Assert.Equal(new Vector3(63, exitY - 4), Active("FinishLine").transform.position);
-            Assert.Equal(new Vector2(1, 13), Active("FinishLine").GetComponent<BoxCollider2D>().size);
-            Assert.Equal(new Vector3(67, exitY - 4), Active("Vortex").transform.position);
+            Assert.Equal(new Vector3(63, exitY - 4), Play.Active("FinishLine").transform.position);
+            Assert.Equal(new Vector2(1, 13), Play.Active("FinishLine").GetComponent<BoxCollider2D>().size);
+            Assert.Equal(new Vector3(67, exitY - 4), Play.Active("Vortex").transform.position);
         }
 
         [Fact]
         public void SavedProgressResumesTheLevelWithItsPresetsStainsAndAtMostThreeTutorialWindows()
         {
-            var file = SaveFile();
+            var file = Play.SaveFile();
             try
             {
                 var play = new Play(file);
@@ -83,12 +83,12 @@ namespace RopeSwinger.Tests
                 TutorialWindowOnLevelSix(play, true);
                 Assert.Contains("| GameOver |", play.Do("load 2", "hold 5", "wait 300"));
                 var presets = Presets();
-                var stain = Active("DeathStain(Clone)").transform.position.ToString();
+                var stain = Play.Active("DeathStain(Clone)").transform.position.ToString();
 
                 play = new Play(file);
                 Assert.Contains("LevelText: level 2", play.Do("show"));
                 Assert.Equal(presets, Presets());
-                Assert.Equal(stain, Active("DeathStain(Clone)").transform.position.ToString());
+                Assert.Equal(stain, Play.Active("DeathStain(Clone)").transform.position.ToString());
                 TutorialWindowOnLevelSix(play, true);
                 TutorialWindowOnLevelSix(play, false);
             }
@@ -107,12 +107,12 @@ namespace RopeSwinger.Tests
             Assert.Equal(new[] { "background-2", "foreground-2", "tile-2", "water-2" },
                          new[] { "Background", "Foreground", "Wall", "Water" }.Select(name => Sprite(name).sprite.name));
             Assert.Equal("RGBA(0.100, 0.400, 1.000, 0.600)", Sprite("Wave").color.ToString());
-            var lava = Active("LavaParticles").GetComponent<ParticleSystem>().colorOverLifetime.color.gradient.colorKeys;
+            var lava = Play.Active("LavaParticles").GetComponent<ParticleSystem>().colorOverLifetime.color.gradient.colorKeys;
             Assert.Equal(new[] { "RGBA(1.000, 0.300, 0.000, 1.000)", "RGBA(0.500, 0.000, 0.200, 1.000)" },
                          lava.Select(key => key.color.ToString()));
             foreach (var name in new[] { "VortexInner", "VortexOuter" })
             {
-                var start = Active(name).GetComponent<ParticleSystem>().main.startColor;
+                var start = Play.Active(name).GetComponent<ParticleSystem>().main.startColor;
                 Assert.Equal("RGBA(0.500, 0.000, 0.700, 0.800)", start.colorMin.ToString());
                 Assert.Equal("RGBA(0.200, 1.000, 1.000, 0.800)", start.colorMax.ToString());
             }
@@ -124,12 +124,12 @@ namespace RopeSwinger.Tests
         [Fact]
         public void LetterTakesACoinsPlaceIsCollectedInFlightAndIsNotPlacedAgainOnRestart()
         {
-            var file = SaveFile();
+            var file = Play.SaveFile();
             try
             {
                 var play = new Play(file, seed: 5);
                 play.Do("load 3");
-                var letter = Active("Letter(Clone)");
+                var letter = Play.Active("Letter(Clone)");
                 Assert.Equal("(20.00, -5.00, 0.00)", letter.transform.position.ToString());
                 var coin = EngineHost.Objects.Single(o => o.name == "Coin" && o.transform.parent.gameObject.activeInHierarchy
                                                           && o.transform.position == letter.transform.position);
@@ -142,7 +142,7 @@ namespace RopeSwinger.Tests
                 new Play(file, seed: 5);
                 Assert.Contains("HApi SetCurrentLevel 3", PlatformHost.Log);
                 Assert.DoesNotContain("HApi TryGetLetter given", PlatformHost.Log);
-                Assert.Null(Active("Letter(Clone)"));
+                Assert.Null(Play.Active("Letter(Clone)"));
             }
             finally
             {
@@ -190,7 +190,7 @@ namespace RopeSwinger.Tests
         [Fact]
         public void RestoredLevelSkipsAnUnknownPresetNameAndAsksForTheLetterOfItsOwnNumber()
         {
-            var file = SaveFile();
+            var file = Play.SaveFile();
             try
             {
                 new Play(file);
@@ -199,7 +199,7 @@ namespace RopeSwinger.Tests
                 Assert.Contains("LevelText: level 3", new Play(file).Do("show"));
                 Assert.Contains("HApi TryGetLetter given", PlatformHost.Log);
                 Assert.Equal(new[] { "Start 0", "Meadow 16", "Hollow 32", "Finish 48" }, Presets());
-                Assert.Equal("(47.00, -6.00, 0.00)", Active("FinishLine").transform.position.ToString());
+                Assert.Equal("(47.00, -6.00, 0.00)", Play.Active("FinishLine").transform.position.ToString());
             }
             finally
             {
@@ -209,10 +209,7 @@ namespace RopeSwinger.Tests
 
         // ############################ HELPERS ######################################
 
-        private static GameObject Active(string name) =>
-            EngineHost.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
-
-        private static SpriteRenderer Sprite(string name) => Active(name).GetComponent<SpriteRenderer>();
+        private static SpriteRenderer Sprite(string name) => Play.Active(name).GetComponent<SpriteRenderer>();
 
         private static T[] Objects<T>(Func<GameObject, bool> where = null) where T : Component =>
             EngineHost.Objects.Where(where ?? (o => o.activeInHierarchy)).Select(o => o.GetComponent<T>())
@@ -225,17 +222,15 @@ namespace RopeSwinger.Tests
             Objects<PresetView>().OrderBy(preset => preset.transform.position.x)
                                  .Select(preset => $"{preset.name.Replace("(Clone)", "")} {preset.transform.position.x}").ToArray();
 
-        private static string SaveFile() => Path.Combine(Path.GetTempPath(), $"stage-tests-{Guid.NewGuid()}.json");
-
         /// <summary>
         /// Loads level 6, checks whether the tutorial window shows, and closes it if so.
         /// </summary>
         private static void TutorialWindowOnLevelSix(Play play, bool shows)
         {
             play.Do("load 6");
-            Assert.Equal(shows, Active("TutorialWindow") != null);
+            Assert.Equal(shows, Play.Active("TutorialWindow") != null);
             play.Do("wait 110", "ok", "wait 30");
-            Assert.Null(Active("TutorialWindow"));
+            Assert.Null(Play.Active("TutorialWindow"));
         }
 
         /// <summary>

@@ -73,7 +73,7 @@ namespace RopeSwinger.Tests
         [Fact]
         public void TutorialHintsSlowTimeUntilTheTouchChangesAndStopOncePassed()
         {
-            var save = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+            var save = Play.SaveFile();
             try
             {
                 // Four steps: the release hint, the swing hint, the release hint, the swing hint.
@@ -153,7 +153,7 @@ namespace RopeSwinger.Tests
         // ############################ HELPERS #######################################
 
         private static T Find<T>(string name) where T : Component =>
-            EngineHost.Objects.First(o => o.name == name).GetComponent<T>();
+            Example.Runner.Find(name).GetComponent<T>();
 
         private static Vector2[] Line(Play play)
         {

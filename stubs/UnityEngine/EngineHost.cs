@@ -120,11 +120,7 @@ namespace UnityEngine
             var unloaded = Components.Where(c => !Kept(c)).ToList();
             foreach (var b in unloaded.OfType<Behaviour>())
             {
-                if (b.enableSent)
-                {
-                    b.enableSent = false;
-                    Send(b, "OnDisable");
-                }
+                Disable(b);
             }
 
             foreach (var c in unloaded)
@@ -193,15 +189,23 @@ namespace UnityEngine
                 b.enableSent = true;
                 Send(b, "OnEnable");
             }
-            else if (!shouldBeEnabled && b.enableSent)
+            else if (!shouldBeEnabled)
             {
-                b.enableSent = false;
-                Send(b, "OnDisable");
+                Disable(b);
             }
 
             if (!active)
             {
                 StopCoroutines(b);
+            }
+        }
+
+        private static void Disable(Behaviour b)
+        {
+            if (b.enableSent)
+            {
+                b.enableSent = false;
+                Send(b, "OnDisable");
             }
         }
 
@@ -426,10 +430,9 @@ namespace UnityEngine
 
         private static void DestroyComponent(Component component)
         {
-            if (component is Behaviour b && b.enableSent)
+            if (component is Behaviour b)
             {
-                b.enableSent = false;
-                Send(b, "OnDisable");
+                Disable(b);
                 StopCoroutines(b);
             }
 
