@@ -26,7 +26,7 @@ namespace RopeSwinger.Tests
         public void TouchingAWallKillsThePlayerAndReportsTheLossOnceAfterTheIdleTime()
         {
             var play = Resume(new GameSave { LevelStreak = 3, LastScore = 5 });
-            var sounds = Output(() => FallToDeath(play));
+            var sounds = Play.Printed(() => FallToDeath(play));
             var position = play.PlayerPosition;
 
             Assert.Contains("Sound PlayerDeath", sounds);
@@ -125,7 +125,7 @@ namespace RopeSwinger.Tests
         {
             var play = new Play();
             play.Do("hold 3");
-            var sounds = Output(() =>
+            var sounds = Play.Printed(() =>
             {
                 GameEvents.ObstacleCollision.Invoke();
                 GameEvents.ObstacleCollision.Invoke();
@@ -196,26 +196,6 @@ namespace RopeSwinger.Tests
         {
             var strains = EngineHost.Objects.Single(o => o.name == "DeathStrains").transform;
             return Enumerable.Range(0, strains.childCount).Select(i => (Vector2)strains.GetChild(i).position).ToList();
-        }
-
-        /// <summary>
-        /// What the run printed (sounds among it) while the action ran.
-        /// </summary>
-        private static string Output(System.Action action)
-        {
-            var original = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(original);
-            }
-
-            return output.ToString();
         }
     }
 }

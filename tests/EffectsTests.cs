@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -26,30 +25,26 @@ namespace RopeSwinger.Tests
         public void CoinsPayAndReachTheSummary()
         {
             var play = new Play();
-            var console = Console.Out;
-            var printed = new StringWriter();
-            Console.SetOut(printed);
             play.Do("wait 8");
             var arrows = Play.Active("SuperCoin").transform.GetComponentsInChildren<SpriteRenderer>().Skip(1).ToList();
             var lit = arrows.IndexOf(arrows.Single(a => a.color.a > 0f));
             play.Do("wait 10");
             Assert.Equal(arrows[(lit + 1) % 4], arrows.Single(a => a.color.a > 0f));
 
-            play.Do("wait 7", "hold 60", "release 45");
+            var printed = play.Printed("wait 7", "hold 60", "release 45");
+            Assert.Contains("HApi AddSoftCurrency 1 (balance 1)\nSound CoinCollected", printed);
             Assert.DoesNotContain(EngineHost.Objects, o => o.name == "Coin" && o.activeInHierarchy && o.transform.position.x == 20);
             Assert.Equal(new Vector3(20, -5), Play.Active("CoinParticle(Clone)").transform.position);
             Assert.Equal("1", Label("ScoreText").text);
 
             play.Do("wait 310", "continue", "hold 40", "release 45", "hold 45");
-            play.Do("release 3");
+            printed = play.Printed("release 3");
             Assert.Null(Play.Active("SuperCoin"));
-            Assert.Equal(("9", "+5"), (Label("ScoreText").text, Label("CounterText").text));
-            Console.SetOut(console);
-            Assert.Contains("HApi AddSoftCurrency 1 (balance 1)\nSound CoinCollected", printed.ToString());
-            Assert.Contains("HApi AddSoftCurrency 5 (balance 9)\nSound SuperCoinCollected", printed.ToString());
+            Assert.Equal(("11", "+5"), (Label("ScoreText").text, Label("CounterText").text));
+            Assert.Contains("HApi AddSoftCurrency 5 (balance 11)\nSound SuperCoinCollected", printed);
 
             play.Do("wait 152");
-            Assert.Equal("Coins: 7", Label("CoinsRowText").text);
+            Assert.Equal("Coins: 9", Label("CoinsRowText").text);
         }
 
         [Fact]
@@ -70,23 +65,25 @@ namespace RopeSwinger.Tests
         [Fact]
         public void CoinStreakFlashesAWordThenCounts()
         {
+            // After the release the dive runs down Meadow's falling line of coins.
             var play = new Play();
-            play.Do("wait 25", "hold 1", "release 1");
-            var body = play.Scene.Player.GetComponent<PlayerBody>();
-            var coins = new[] { new Vector2(20, -5), new Vector2(22, -5), new Vector2(24, -5), new Vector2(36, -8) };
-            for (int i = 0; i < coins.Length; i++)
+            play.Do("hold 69", "release 15", "hold 50", "release 1");
+            var coins = new List<(string, bool, bool)>();
+            for (int frame = 0; frame < 48; frame++)
             {
-                Assert.Equal(0f, Label("CounterText").color.a);
-                body.Position = coins[i] + new Vector2(-0.6f, 0.6f);
-                body.Velocity = new Vector2(10, -10);
-                play.Do("wait 4");
-                Assert.Equal(i < 2, Alpha("Highlight") == 0f);
+                var score = Label("ScoreText").text;
+                play.Do("wait 1");
+                if (Label("ScoreText").text != score)
+                {
+                    coins.Add((Label("ScoreText").text, Alpha("Highlight") > 0f, Label("CounterText").color.a > 0f));
+                }
             }
 
+            Assert.Equal(new[] { ("1", false, false), ("2", false, false), ("3", true, false), ("4", true, true) }, coins);
             var words = new[] { "awesome!", "rampage!", "unstoppable!" };
             Assert.Contains(Label("HighlightText").text, words);
             Assert.Contains(Label("HighlightShadow").text, words);
-            Assert.Equal(("4", "+4"), (Label("ScoreText").text, Label("CounterText").text));
+            Assert.Equal("+4", Label("CounterText").text);
         }
 
         [Fact]

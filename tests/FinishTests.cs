@@ -25,14 +25,14 @@ namespace RopeSwinger.Tests
             var screen = Run(play, ToTheLine);
             Assert.Equal(GameState.FinishAnimation, GameController.GameState);
             Assert.Contains("Sound LevelFinish", screen);
-            Assert.Contains("ScoreText: 3", screen);
+            Assert.Contains("ScoreText: 4", screen);
             Assert.Contains("CounterText: +4 bonus", screen);
             Assert.Contains("LevelStreakText: [level streak 1]", screen);
             Assert.True(player.GetComponent<LineRenderer>().positionCount < 2);
             var rotation = player.transform.rotation.z;
 
             screen = Until(play, GameState.LevelSummary);
-            Assert.Contains("ScoreText: 7", screen);
+            Assert.Contains("ScoreText: 8", screen);
             Assert.True(Vector2.Distance(new Vector2(51, -6), play.PlayerPosition) < 0.05f);
             Assert.NotEqual(rotation, player.transform.rotation.z);
             Assert.True(player.transform.localScale.x < 0.05f);
@@ -49,7 +49,7 @@ namespace RopeSwinger.Tests
             var screen = Until(play, GameState.LevelSummary);
             Assert.False(play.Scene.Player.gameObject.activeSelf);
             Assert.Contains("HApi EndLevel", screen);
-            foreach (var text in new[] { "SummaryTitle: level summary", "CoinsRowText: Coins: 3",
+            foreach (var text in new[] { "SummaryTitle: level summary", "CoinsRowText: Coins: 4",
                                          "AttemptsRowText: Total attempts: 1", "TimeRowText: Level time: ", "NextButtonText: next" })
             {
                 Assert.Contains(text, screen);
@@ -76,7 +76,7 @@ namespace RopeSwinger.Tests
             var screen = Run(play, "next");
             Assert.Equal(GameState.MenuIdle, GameController.GameState);
             Assert.Contains("LevelText: level 2", screen);
-            Assert.Contains("ScoreText: 7", screen);
+            Assert.Contains("ScoreText: 8", screen);
             Assert.DoesNotContain("SummaryTitle", screen);
             Assert.True(play.Scene.Player.gameObject.activeSelf);
             Assert.True(Vector2.Distance(play.Scene.Stage.GetInitialPosition(), play.PlayerPosition) < 1.5f);

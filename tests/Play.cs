@@ -39,6 +39,31 @@ namespace RopeSwinger.Tests
             return block;
         }
 
+        /// <summary>
+        /// Runs the commands; returns what they printed, the lines printed while the frames run included.
+        /// </summary>
+        public string Printed(params string[] commands) => Printed(() => Do(commands));
+
+        /// <summary>
+        /// What was printed while the action ran.
+        /// </summary>
+        public static string Printed(Action action)
+        {
+            var console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            return printed.ToString();
+        }
+
         public Vector2 PlayerPosition => Scene.Player.GetBodyPosition();
 
         /// <summary>

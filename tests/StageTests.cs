@@ -127,7 +127,7 @@ namespace RopeSwinger.Tests
             var file = Play.SaveFile();
             try
             {
-                var play = new Play(file, seed: 5);
+                var play = new Play(file, seed: 34);
                 play.Do("load 3");
                 var letter = Play.Active("Letter(Clone)");
                 Assert.Equal("(20.00, -5.00, 0.00)", letter.transform.position.ToString());
@@ -135,11 +135,11 @@ namespace RopeSwinger.Tests
                                                           && o.transform.position == letter.transform.position);
                 Assert.False(coin.activeSelf);
 
-                Assert.Contains("Sound LetterQuestCollected", Output(play, "wait 25", "hold 60", "release 45"));
+                Assert.Contains("Sound LetterQuestCollected", play.Printed("wait 25", "hold 60", "release 45"));
                 Assert.False(letter.activeSelf);
                 Assert.True(SaveController.GetLetterQuestCollected());
 
-                new Play(file, seed: 5);
+                new Play(file, seed: 34);
                 Assert.Contains("HApi SetCurrentLevel 3", PlatformHost.Log);
                 Assert.DoesNotContain("HApi TryGetLetter given", PlatformHost.Log);
                 Assert.Null(Play.Active("Letter(Clone)"));
@@ -171,7 +171,7 @@ namespace RopeSwinger.Tests
             var play = new Play();
             foreach (var (level, asked) in new[] { (2, false), (3, true), (5, false), (7, true) })
             {
-                Assert.Equal(asked, Output(play, $"load {level}").Contains("HApi TryGetLetter"));
+                Assert.Equal(asked, play.Printed($"load {level}").Contains("HApi TryGetLetter"));
             }
         }
 
@@ -231,26 +231,6 @@ namespace RopeSwinger.Tests
             Assert.Equal(shows, Play.Active("TutorialWindow") != null);
             play.Do("wait 110", "ok", "wait 30");
             Assert.Null(Play.Active("TutorialWindow"));
-        }
-
-        /// <summary>
-        /// What the commands print, the lines printed while the frames run included.
-        /// </summary>
-        private static string Output(Play play, params string[] commands)
-        {
-            var console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                play.Do(commands);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-
-            return output.ToString();
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using HFramework;
@@ -24,7 +23,7 @@ namespace RopeSwinger.Tests
             // Launched right at launchStrength 6 on a body of mass 1.
             Assert.Equal(new Vector2(6f, 0f), Velocity(play));
 
-            var printed = Printed(play, "hold 14");
+            var printed = play.Printed("hold 14");
             var line = Line(play);
             Assert.Contains("Sound RopeAttached", printed);
             Assert.True(line[0].y < start.y);
@@ -164,25 +163,5 @@ namespace RopeSwinger.Tests
         private static Vector2 Velocity(Play play) => play.Scene.Player.GetComponent<Rigidbody2D>().velocity;
 
         private static float Direction(Vector2 vector) => Mathf.Atan2(vector.y, vector.x) * Mathf.Rad2Deg;
-
-        /// <summary>
-        /// Runs the command and returns what it printed, the sounds among it.
-        /// </summary>
-        private static string Printed(Play play, string command)
-        {
-            var console = Console.Out;
-            var printed = new StringWriter();
-            Console.SetOut(printed);
-            try
-            {
-                play.Do(command);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-
-            return printed.ToString();
-        }
     }
 }
