@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using RopeSwinger.Utils;
@@ -222,21 +221,12 @@ namespace RopeSwinger.Tests
         }
 
         /// <summary>
-        /// Runs the commands one at a time (Play.Do runs only the last of several) and returns what
-        /// they printed (sounds, HApi lines) with the last block.
+        /// Runs the commands and returns what they printed (sounds, HApi lines) with the last block.
         /// </summary>
         private static string Run(Play play, params string[] commands)
         {
-            var console = Console.Out;
-            var printed = new StringWriter();
-            Console.SetOut(printed);
-            var block = "";
-            foreach (var command in commands)
-            {
-                block = play.Do(command);
-            }
-
-            Console.SetOut(console);
+            string block = null;
+            var printed = Play.Printed(() => block = play.Do(commands));
             return printed + block;
         }
 
