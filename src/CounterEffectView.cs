@@ -13,11 +13,12 @@ namespace RopeSwinger
         [SerializeField] private TextMeshProUGUI text;
         [SerializeField] private CounterEffectData data;
 
+        private Sequence sequence;
+
         private void OnEnable()
         {
             var anchoredPos = rectTransform.anchoredPosition;
-            // Shifts down by the safe area's bottom offset; runs on every enable, so the shift
-            // adds up each time the object is re-enabled.
+            // Shifts by the safe area's bottom offset on every enable; OnDisable takes it back.
             rectTransform.anchoredPosition = new Vector2(anchoredPos.x, anchoredPos.y + Screen.safeArea.y);
             GameEvents.SuperCoinCollision.AddListener(OnSuperCoinCollision);
             GameEvents.CounterEffectSignal.AddListener(OnCounterEffectSignal);
@@ -29,6 +30,7 @@ namespace RopeSwinger
 
         private void OnDisable()
         {
+            rectTransform.anchoredPosition -= new Vector2(0, Screen.safeArea.y);
             GameEvents.SuperCoinCollision.RemoveListener(OnSuperCoinCollision);
             GameEvents.CounterEffectSignal.RemoveListener(OnCounterEffectSignal);
             GameEvents.LevelBonusEffect.RemoveListener(OnLevelBonusEffectSignal);
@@ -55,12 +57,12 @@ namespace RopeSwinger
         }
 
         /// <summary>
-        /// A new sequence is started on each call without stopping the previous one, so overlapping
-        /// signals tween the same alpha together.
+        /// A new signal stops the previous sequence, so only one tweens the alpha.
         /// </summary>
         private void FadeInAndOut(float inTime, float outTime)
         {
-            var sequence = DOTween.Sequence();
+            sequence.Kill();
+            sequence = DOTween.Sequence();
             sequence.Append(text.DOFade(1, inTime));
             sequence.Append(text.DOFade(0, outTime));
         }

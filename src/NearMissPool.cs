@@ -17,13 +17,14 @@ namespace RopeSwinger
         private void OnEnable()
         {
             var anchoredPos = rectTransform.anchoredPosition;
-            // Shifts down by the safe area's bottom offset on every enable.
+            // Shifts by the safe area's bottom offset on every enable; OnDisable takes it back.
             rectTransform.anchoredPosition = new Vector2(anchoredPos.x, anchoredPos.y + Screen.safeArea.y);
             GameEvents.NearMissTrigger.AddListener(LaunchEffect);
         }
 
         private void OnDisable()
         {
+            rectTransform.anchoredPosition -= new Vector2(0, Screen.safeArea.y);
             GameEvents.NearMissTrigger.RemoveListener(LaunchEffect);
         }
 

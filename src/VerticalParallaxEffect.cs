@@ -16,6 +16,7 @@ namespace RopeSwinger
 
         private void Start()
         {
+            lastCameraPosition = transform.position;
             GameEvents.NewLevelStartSignal.AddListener(OnNewLevelStarted);
         }
 
@@ -38,9 +39,7 @@ namespace RopeSwinger
 
         private void OnNewLevelStarted(Vector2 a)
         {
-            // Zeroing here means the first step after a new level sees this object's full position
-            // as movement.
-            lastCameraPosition = Vector3.zero;
+            lastCameraPosition = transform.position;
             sprites.ForEach(ResetLocalPosition);
         }
 

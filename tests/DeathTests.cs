@@ -5,6 +5,7 @@ using System.Linq;
 using HFramework;
 using HFramework.API;
 using RopeSwinger.Models;
+using RopeSwinger.Stage.Particles;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +27,9 @@ namespace RopeSwinger.Tests
         public void TouchingAWallKillsThePlayerAndReportsTheLossOnceAfterTheIdleTime()
         {
             var play = Resume(new GameSave { LevelStreak = 3, LastScore = 5 });
+            // Death particles set to turn off show for their lifetime of 1 s from the death.
+            var prefab = EngineHost.Objects.Single(o => o.name == "DeathParticles").GetComponent<PlayerDeathParticles>();
+            Example.SceneKit.Set(prefab, "disable", true);
             var sounds = Play.Printed(() => FallToDeath(play));
             var position = play.PlayerPosition;
 
@@ -38,7 +42,10 @@ namespace RopeSwinger.Tests
             Assert.DoesNotContain("HApi LoseGame", PlatformHost.Log);
 
             // A touch while dead starts nothing; the loss is reported once the idle time is over.
-            play.Do("hold 2", "release 1", "wait 250");
+            play.Do("hold 2", "release 1", "wait 30");
+            Assert.Single(Active("DeathParticles(Clone)"));
+            play.Do("wait 220");
+            Assert.Empty(Active("DeathParticles(Clone)"));
             Assert.Equal(GameState.GameOver, GameController.GameState);
             Assert.False(play.Scene.Player.gameObject.activeSelf);
             Assert.Equal(new[] { "HApi StartGame", "HApi LoseGame" },

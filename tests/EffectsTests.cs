@@ -114,6 +114,12 @@ namespace RopeSwinger.Tests
             Vector2 Anchored(string name) => Play.Active(name).GetComponent<RectTransform>().anchoredPosition;
             Assert.Equal((new Vector2(540, 1840 - 80), new Vector2(540, 1100 + 80), new Vector2(0, 80)),
                          (Anchored("TopBar"), Anchored("Counter"), Anchored("NearMissPool")));
+            var topBar = Play.Active("TopBar");
+            topBar.SetActive(false);
+            topBar.SetActive(true);
+            Assert.Equal(new Vector2(540, 1840 - 80), Anchored("TopBar"));
+            // The foreground moves only by the camera's travel from where the scene put it, y 0.
+            Assert.Equal(-0.1f * Camera.main.transform.position.y, Play.Active("Foreground").transform.localPosition.y, 1);
 
             var born = new Dictionary<GameObject, float>();
             var spawns = new List<float>();

@@ -68,7 +68,8 @@ namespace RopeSwinger.Tests
             var play = new Play();
             Run(play, ToTheLine);
             Until(play, GameState.LevelSummary);
-            // The parallax's middle tile moved with the camera; a new level sets it back.
+            // The parallax's middle tile and the foreground moved with the camera; a new level sets
+            // them back.
             var background = Example.Runner.Find("Background").transform;
             Assert.True(background.localPosition.x < -1f);
 
@@ -80,6 +81,7 @@ namespace RopeSwinger.Tests
             Assert.True(play.Scene.Player.gameObject.activeSelf);
             Assert.True(Vector2.Distance(play.Scene.Stage.GetInitialPosition(), play.PlayerPosition) < 1.5f);
             Assert.True(System.Math.Abs(background.localPosition.x) < 0.1f);
+            Assert.Equal(0f, Example.Runner.Find("Foreground").transform.localPosition.y, 2);
             var coins = EngineHost.Objects.Count(o => o.activeInHierarchy && (o.CompareTag("Coin") || o.CompareTag("SuperCoin")));
             Assert.Equal(play.Scene.Stage.GetTotalCoins(), coins);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using HFramework;
 using RopeSwinger.Models;
 using RopeSwinger.Scripts.Misc;
@@ -163,6 +164,15 @@ namespace RopeSwinger.Tests
             Assert.Equal("(16.00, -6.00)", stage.GetClosestRespawnPoint(new Vector2(5, -6)).ToString());
             Assert.Equal("(32.00, -6.00)", stage.GetClosestRespawnPoint(new Vector2(40, -6)).ToString());
             Assert.Equal("(64.00, -6.00)", stage.GetClosestRespawnPoint(new Vector2(100, -6)).ToString());
+
+            // With walls two units wide every point of the level lies twice as far out.
+            Objects<SpriteRenderer>(o => o.name == "Wall" && o.transform.parent.name == "Prefabs").Single().size = new Vector2(2, 2);
+            play.Do("load 2");
+            Assert.Equal(new[] { 0f, 0.5f, 1f }, new[] { 30f, 78f, 126f }.Select(stage.GetProgress));
+            Assert.Equal("(32.00, -12.00)", stage.GetClosestRespawnPoint(new Vector2(10, -12)).ToString());
+            Assert.Equal("(128.00, -12.00)", stage.GetClosestRespawnPoint(new Vector2(200, -12)).ToString());
+            Assert.Equal("(126.00, -12.00, 0.00)", Play.Active("FinishLine").transform.position.ToString());
+            Assert.Equal("(130.00, -12.00, 0.00)", Play.Active("Vortex").transform.position.ToString());
         }
 
         [Fact]
@@ -200,6 +210,11 @@ namespace RopeSwinger.Tests
                 Assert.Contains("HApi TryGetLetter given", PlatformHost.Log);
                 Assert.Equal(new[] { "Start 0", "Meadow 16", "Hollow 32", "Finish 48" }, Presets());
                 Assert.Equal("(47.00, -6.00, 0.00)", Play.Active("FinishLine").transform.position.ToString());
+
+                // No preset with coins left to hold the letter: the level starts without one.
+                SaveController.SetLevelModel(new LevelModel { LevelNumber = 3, PresetNames = "Lost;" });
+                Assert.True(Task.Run(() => new Play(file)).Wait(TimeSpan.FromSeconds(10)));
+                Assert.DoesNotContain(PlatformHost.Log, line => line.StartsWith("HApi TryGetLetter"));
             }
             finally
             {

@@ -78,6 +78,8 @@ namespace RopeSwinger.Tests
                 // Four steps: the release hint, the swing hint, the release hint, the swing hint.
                 var play = new Play(save);
                 Assert.Contains("TutorialText: let go to fly", play.Do("hold 80"));
+                // Shown again once hidden, the hand waits for its fade-in to end before it plays.
+                Assert.False(Find<Animation>("TutorialHand").isPlaying);
                 Assert.Equal(0.25f, Time.timeScale);
                 play.Do("release 1");
                 Assert.Equal(1f, Time.timeScale);
@@ -96,6 +98,11 @@ namespace RopeSwinger.Tests
 
                 Assert.Contains("TutorialWindowText", play.Do("load 6", "wait 100"));
                 Assert.DoesNotContain("TutorialWindowText", play.Do("ok", "wait 30"));
+
+                // A hint that comes while the hand still fades out after the start shows in full.
+                Assert.Contains("TutorialText: hold to swing", new Play().Do("hold 1", "release 0", "wait 45"));
+                Assert.True(Find<TextMeshProUGUI>("TutorialText").color.a >= 1f);
+                Assert.True(Find<Animation>("TutorialHand").isPlaying);
             }
             finally
             {

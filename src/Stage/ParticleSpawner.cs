@@ -21,13 +21,13 @@ namespace RopeSwinger.Stage
         [SerializeField] private float offset;
 
         /// <summary>
-        /// Set true in Start; once StopAllParticles clears it, the loop ends and only Start sets it
-        /// again.
+        /// Set true in Start and StartAllParticles; once StopAllParticles clears it, the loop ends.
         /// </summary>
         private bool running;
 
         public void StartAllParticles()
         {
+            running = true;
             StartCoroutine(SpawnBackgroundStar());
         }
 

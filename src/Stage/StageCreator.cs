@@ -207,13 +207,13 @@ namespace RopeSwinger.Stage
             
             PlacePreset(initialPreset);
             // Progress starts at the initial preset's exit and ends where the final preset begins.
-            startingPoint = previousPresetExitPosition.x;
+            startingPoint = previousPresetExitPosition.x * wallSize.x;
             levelView.Presets.ForEach(PlacePreset);
-            endPoint = previousPresetExitPosition.x;
+            endPoint = previousPresetExitPosition.x * wallSize.x;
 
             // The finish line and vortex sit at the last level preset's exit, offset down by half
             // the final preset's exit height.
-            Vector2 position = new Vector2(previousPresetExitPosition.x, -previousPresetExitPosition.y - finalPreset.ExitHeight / 2f);
+            Vector2 position = new Vector2(previousPresetExitPosition.x, -previousPresetExitPosition.y - finalPreset.ExitHeight / 2f) * wallSize;
             finishLine.SetPos(position);
             finishLine.SetSize(new Vector2(1, highestPrefab * wallSize.y));
             position.x += finishVortexOffset;
@@ -246,10 +246,12 @@ namespace RopeSwinger.Stage
             // No letter when this level is not a quest level or the letter was already collected.
             if (!shouldPlace || necklaceProgress) return;
 
+            // Without a preset that has coins there is no coin for the letter to take.
+            if (currentPresets.All(preset => preset.Coins == 0)) return;
+
             bool hasCoins = false;
             PresetView presetToPlace = null;
-            // Picks random presets until one has coins; this never ends if no placed preset has
-            // any.
+            // Picks random presets until one has coins.
             while (!hasCoins)
             {
                 presetToPlace = currentPresets.GetRandom();
@@ -276,9 +278,8 @@ namespace RopeSwinger.Stage
             var position = offset * wallSize;
             newPreset.transform.position = position;
 
-            // Respawn point at the preset's left edge, mid-entrance; unlike the preset position it
-            // is not scaled by wallSize on x.
-            var cross = new Vector2(horizontalOffset, -previousPresetExitPosition.y - preset.EntranceHeight * wallSize.y / 2f);
+            // Respawn point at the preset's left edge, mid-entrance.
+            var cross = new Vector2(horizontalOffset, -previousPresetExitPosition.y - preset.EntranceHeight / 2f) * wallSize;
             respawnPoints.Add(cross);
 
             // Moves the cursor to this preset's exit in the same tile grid.

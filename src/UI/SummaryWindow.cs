@@ -76,6 +76,7 @@ namespace RopeSwinger.UI
         private void OnDisable()
         {
             okButton.OnClick -= OnCloseEvent;
+            OnWindowShow -= OnShow;
         }
 
         /// <summary>

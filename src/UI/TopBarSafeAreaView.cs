@@ -8,11 +8,15 @@ namespace RopeSwinger.UI
 
         private void OnEnable()
         {
-            // Subtracts Screen.safeArea.y from the current position on every enable, without
-            // resetting, so offsets add up across re-enables.
+            // Subtracts Screen.safeArea.y on every enable; OnDisable adds it back.
             var currentAnchoredPos = rectTransform.anchoredPosition;
             rectTransform.anchoredPosition = new Vector2(currentAnchoredPos.x,
                 currentAnchoredPos.y - Screen.safeArea.y);
+        }
+
+        private void OnDisable()
+        {
+            rectTransform.anchoredPosition += new Vector2(0, Screen.safeArea.y);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace RopeSwinger.Stage.Particles
 
         private float startTime;
 
-        private void OnEnable()
+        protected virtual void OnEnable()
         {
             startTime = Time.time;
         }

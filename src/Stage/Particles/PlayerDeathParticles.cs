@@ -19,8 +19,9 @@ namespace RopeSwinger.Stage.Particles
             playerTexture = texture;
         }
         
-        private void OnEnable()
+        protected override void OnEnable()
         {
+            base.OnEnable();
             // Using .material gives this renderer its own material copy.
             var particlesRenderer = playerRepresentationParticles.GetComponent<ParticleSystemRenderer>();
             particlesRenderer.material.mainTexture = playerTexture;

@@ -48,9 +48,9 @@ namespace H.Games.Template.Tutorial
         {
             foreach (var graphic in tutorialComponents)
             {
-                // Adding 1 to alpha takes it to 1 or more from any value, and Color clamps it when
-                // it is used.
-                graphic.color += new Color(0, 0, 0, 1);
+                var color = graphic.color;
+                color.a = 1;
+                graphic.color = color;
             }
         }
 
@@ -83,6 +83,8 @@ namespace H.Games.Template.Tutorial
 
         private void FadeIn()
         {
+            // A fade-out that is cut short leaves the alpha part way down.
+            ResetGraphicAlpha();
             Fade(true, Play);
         }
 
@@ -93,9 +95,9 @@ namespace H.Games.Template.Tutorial
 
         private void Fade(bool fadeIn, TweenCallback onComplete = null)
         {
-            // Passing true to Kill completes the old fade and runs its callback before the new one
-            // starts, so an interrupted fade-out still turns the object off.
-            fadeSequence.Kill(true);
+            // The old fade stops without its callback, so a cut fade-out does not turn the object
+            // off and a cut fade-in does not start a second animation.
+            fadeSequence.Kill();
             fadeSequence = DOTween.Sequence();
             // The sequence ignores time scale so it still runs while the game is paused.
             fadeSequence.SetUpdate(true);
