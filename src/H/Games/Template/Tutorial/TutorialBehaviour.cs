@@ -31,13 +31,8 @@ namespace H.Games.Template.Tutorial
             }
         }
 
-        /// <summary>
-        /// The alpha must come back first, because FadeIn tweens from 0 to the graphic's current
-        /// alpha and would stay invisible otherwise.
-        /// </summary>
         private void OnEnable()
         {
-            ResetGraphicAlpha();
             SetHandActive(true);
         }
 
@@ -83,7 +78,8 @@ namespace H.Games.Template.Tutorial
 
         private void FadeIn()
         {
-            // A fade-out that is cut short leaves the alpha part way down.
+            // The alpha must come back first, also after a fade-out cut short, because the fade
+            // tweens from 0 to the graphic's current alpha and would stay invisible otherwise.
             ResetGraphicAlpha();
             Fade(true, Play);
         }
