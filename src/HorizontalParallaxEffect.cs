@@ -48,23 +48,23 @@ namespace RopeSwinger
             // tiles left.
             var delta = lastCameraPosition - transform.position;
             // Index math assumes the list holds exactly three tiles, as ResetPosition does.
-            var testIndex = (currentMiddle + 2) % backgrounds.Count;
-            var currentIndex = (currentMiddle + 1) % backgrounds.Count;
+            var leftIndex = (currentMiddle + 2) % backgrounds.Count;
+            var rightIndex = (currentMiddle + 1) % backgrounds.Count;
             // Once the middle tile has scrolled a full width past the left edge, the tile after it
             // becomes the middle and the one two ahead is placed one width to its right.
             if (backgrounds[currentMiddle].transform.localPosition.x < -backgroundSize.x)
             {
-                var backgroundPos = backgrounds[currentIndex].transform.localPosition;
+                var backgroundPos = backgrounds[rightIndex].transform.localPosition;
                 backgroundPos.x += backgroundSize.x;
-                backgrounds[testIndex].transform.localPosition = backgroundPos;
+                backgrounds[leftIndex].transform.localPosition = backgroundPos;
                 currentMiddle = (currentMiddle + 1) % backgrounds.Count;
             }
 
-            foreach (var t in backgrounds)
+            foreach (var background in backgrounds)
             {
-                var sprite = t.transform.localPosition;
-                sprite += new Vector3(delta.x * horizontalSpeed, 0, 0);
-                t.transform.localPosition = sprite;
+                var position = background.transform.localPosition;
+                position += new Vector3(delta.x * horizontalSpeed, 0, 0);
+                background.transform.localPosition = position;
             }
 
             lastCameraPosition = transform.position;

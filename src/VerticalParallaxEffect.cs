@@ -37,7 +37,7 @@ namespace RopeSwinger
             lastCameraPosition = transform.position;
         }
 
-        private void OnNewLevelStarted(Vector2 a)
+        private void OnNewLevelStarted(Vector2 pos)
         {
             lastCameraPosition = transform.position;
             sprites.ForEach(ResetLocalPosition);
@@ -45,9 +45,9 @@ namespace RopeSwinger
 
         private void ResetLocalPosition(Transform t)
         {
-            var transformAction = t.transform.localPosition;
-            transformAction.y = 0f;
-            t.transform.localPosition = transformAction;
+            var localPosition = t.transform.localPosition;
+            localPosition.y = 0f;
+            t.transform.localPosition = localPosition;
         }
     }
 }

@@ -37,23 +37,23 @@ namespace RopeSwinger.HighlightEffect
             standard.text = word;
             shadow.text = word;
             
-            var seq1 = DOTween.Sequence();
-            seq1.Insert(0, standard.DOFade(1, effect.InTime));
+            var standardSequence = DOTween.Sequence();
+            standardSequence.Insert(0, standard.DOFade(1, effect.InTime));
             // Scale-by is additive, so the text grows from its current scale by one unit.
-            seq1.Insert(0, standard.rectTransform.DOBlendableScaleBy(Vector3.one, effect.InTime));
-            seq1.Insert(effect.InTime, standard.DOFade(0, effect.OutTime));
+            standardSequence.Insert(0, standard.rectTransform.DOBlendableScaleBy(Vector3.one, effect.InTime));
+            standardSequence.Insert(effect.InTime, standard.DOFade(0, effect.OutTime));
             
             // Additive scaling accumulates across triggers, so the scale returns to zero once the
             // fade ends.
-            seq1.Insert(effect.InTime + effect.OutTime, standard.rectTransform.DOScale(0, 0)); //reset global shit for next effect
+            standardSequence.Insert(effect.InTime + effect.OutTime, standard.rectTransform.DOScale(0, 0)); //reset global shit for next effect
             
-            var seq2 = DOTween.Sequence();
+            var shadowSequence = DOTween.Sequence();
             // Set directly so the shadow always starts from nothing.
             shadow.rectTransform.localScale = Vector3.zero;
-            seq2.Insert(0, shadow.DOFade(0.5f, effect.InTime));
-            seq2.Insert(0, shadow.rectTransform.DOScale(Vector3.one, effect.InTime));
-            seq2.Insert(effect.InTime, shadow.rectTransform.DOBlendableScaleBy(Vector3.one * 2, effect.OutTime));
-            seq2.Insert(effect.InTime, shadow.DOFade(0, effect.OutTime));
+            shadowSequence.Insert(0, shadow.DOFade(0.5f, effect.InTime));
+            shadowSequence.Insert(0, shadow.rectTransform.DOScale(Vector3.one, effect.InTime));
+            shadowSequence.Insert(effect.InTime, shadow.rectTransform.DOBlendableScaleBy(Vector3.one * 2, effect.OutTime));
+            shadowSequence.Insert(effect.InTime, shadow.DOFade(0, effect.OutTime));
         }
     }
 }

@@ -79,7 +79,7 @@ namespace RopeSwinger.UI
             Utils.SaveController.SetLastPlayerScore(Score);
         }
 
-        private void OnGameOverSignal(Vector2 a)
+        private void OnGameOverSignal(Vector2 pos)
         {
             // Only the saved value is cleared; the score held and shown here stays as it is.
             Utils.SaveController.SetLastPlayerScore(0);

@@ -9,7 +9,7 @@ namespace RopeSwinger.Entities.IdleRope
         [SerializeField] private float speed;
         [SerializeField] private AnimationCurve animationCurve;
 
-        private float duration;
+        private float phase;
         private float timer;
 
         /// <summary>
@@ -21,9 +21,9 @@ namespace RopeSwinger.Entities.IdleRope
         {
             timer += Time.deltaTime;
 
-            duration = Mathf.PingPong(timer * speed, 1f);
+            phase = Mathf.PingPong(timer * speed, 1f);
 
-            var progress = animationCurve.Evaluate(duration);
+            var progress = animationCurve.Evaluate(phase);
 
             var rotationAngle = Mathf.Lerp(rotationRange.min, rotationRange.max, progress);
 
