@@ -35,7 +35,7 @@ namespace RopeSwinger.Stage
         private Vector2 wallSize;
         private List<PresetView> currentPresets;
         private GameObject letter;
-        private int highestPrefab;
+        private int highestPresetHeight;
 
         private float startingPoint;
         private float endPoint;
@@ -121,7 +121,7 @@ namespace RopeSwinger.Stage
         private void Start()
         {
             // Tallest preset height, used for the finish line's height.
-            highestPrefab = presetRepository.PresetViews.Max(preset => preset.Size.y);
+            highestPresetHeight = presetRepository.PresetViews.Max(preset => preset.Size.y);
         }
 
         private void ChangeTheme(int levelNumber)
@@ -161,9 +161,9 @@ namespace RopeSwinger.Stage
             for (DifficultyLevel difficulty = DifficultyLevel.SuperEasy; difficulty < DifficultyLevel.Undefined; difficulty++)
             {
                 // how many of presets with certain d level are we placing
-                int ofPresetWithDifficulty = levelSetup.PresetsDifficulty.Count(d => d == difficulty);
+                int presetCount = levelSetup.PresetsDifficulty.Count(d => d == difficulty);
                 PresetGroup presetGroup = presetRepository.GetGroup(difficulty);
-                for (int i = 0; i < ofPresetWithDifficulty; i++)
+                for (int i = 0; i < presetCount; i++)
                 {
                     level.Presets.Add(presetGroup.GetRandom());
                 }
@@ -215,7 +215,7 @@ namespace RopeSwinger.Stage
             // the final preset's exit height.
             Vector2 position = new Vector2(previousPresetExitPosition.x, -previousPresetExitPosition.y - finalPreset.ExitHeight / 2f) * wallSize;
             finishLine.SetPos(position);
-            finishLine.SetSize(new Vector2(1, highestPrefab * wallSize.y));
+            finishLine.SetSize(new Vector2(1, highestPresetHeight * wallSize.y));
             position.x += finishVortexOffset;
             finishVortex.SetPos(position);
             
@@ -242,9 +242,9 @@ namespace RopeSwinger.Stage
         private void PlaceLetterQuest(LevelView levelView)
         {
             var shouldPlace = letterQuestConfig.ShouldAskForLetter(levelView.LevelNumber);
-            var necklaceProgress = SaveController.GetLetterQuestCollected();
+            var letterCollected = SaveController.GetLetterQuestCollected();
             // No letter when this level is not a quest level or the letter was already collected.
-            if (!shouldPlace || necklaceProgress) return;
+            if (!shouldPlace || letterCollected) return;
 
             // Without a preset that has coins there is no coin for the letter to take.
             if (currentPresets.All(preset => preset.Coins == 0)) return;
@@ -279,8 +279,8 @@ namespace RopeSwinger.Stage
             newPreset.transform.position = position;
 
             // Respawn point at the preset's left edge, mid-entrance.
-            var cross = new Vector2(horizontalOffset, -previousPresetExitPosition.y - preset.EntranceHeight / 2f) * wallSize;
-            respawnPoints.Add(cross);
+            var respawnPoint = new Vector2(horizontalOffset, -previousPresetExitPosition.y - preset.EntranceHeight / 2f) * wallSize;
+            respawnPoints.Add(respawnPoint);
 
             // Moves the cursor to this preset's exit in the same tile grid.
             previousPresetExitPosition.x += preset.ExitPosition.x + 1;
@@ -289,11 +289,11 @@ namespace RopeSwinger.Stage
 
         private void TryToPlaceLetter(PresetView preset)
         {
-            List<Transform> coin = new List<Transform>();
+            List<Transform> coins = new List<Transform>();
             for (int i = 0; i < preset.transform.childCount; i++)
             {
                 if (!preset.transform.GetChild(i).CompareTag("Coin")) continue;
-                coin.Add(preset.transform.GetChild(i));
+                coins.Add(preset.transform.GetChild(i));
             }
 
             HApi.Gameplay.TryGetLetter(out letter);
@@ -301,7 +301,7 @@ namespace RopeSwinger.Stage
             {
                 // Replaces one random coin with the letter; a preset with Coins > 0 but no child
                 // tagged Coin has nothing to pick.
-                Transform coinToDispose = coin.GetRandom();
+                Transform coinToDispose = coins.GetRandom();
                 letter.transform.position = coinToDispose.position;
                 coinToDispose.gameObject.SetActive(false);
             }
