@@ -130,7 +130,7 @@ namespace RopeSwinger
             var deathStrainsPos = SaveController.GetPlayerDeathStrains();
             deathStrainsPos.ForEach(strainPos =>
             {
-                var strain = Instantiate(playerDeathStain, strainPos, Quaternion.identity,
+                Instantiate(playerDeathStain, strainPos, Quaternion.identity,
                     playerDeathStrainsEntity.transform);
             });
         }

@@ -14,15 +14,13 @@ namespace RopeSwinger
         {
             var angle = Math.GetAngleRelativeTo(origin, dest, Vector2.up);
 
-            var state = new SwingState
+            return new SwingState
             {
                 BodyPosition = origin,
                 AnchorPosition = dest,
                 Angle = angle,
                 ReachedTarget = reachedDestination,
             };
-
-            return state;
         }
 
         public void Dismiss()

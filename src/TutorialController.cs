@@ -27,9 +27,7 @@ namespace RopeSwinger {
                 // Sign of the rotation quaternion's z picks the swing side; the ray is cast to the
                 // side the player is moving toward.
                 if(player.localRotation.z < 0) {
-                    var rayResult = Rays.GetHitPoint(player.position, -90, distanceToTrigger);
-                    var hitTarget = rayResult.Target;
-                    if(hitTarget != null) {
+                    if(Rays.GetHitPoint(player.position, -90, distanceToTrigger).Target != null) {
                         GameEvents.TutorialSignal.Invoke(true, swingText);
                         isShown = true;
                         SetSlowMotionActive(true);
@@ -39,9 +37,7 @@ namespace RopeSwinger {
             
             if(GameController.GameState == GameState.Gameplay && touchDown && !isShown) {
                 if(player.localRotation.z > 0) {
-                    var rayResult = Rays.GetHitPoint(player.position, 90, distanceToTrigger);
-                    var hitTarget = rayResult.Target;
-                    if(hitTarget != null) {
+                    if(Rays.GetHitPoint(player.position, 90, distanceToTrigger).Target != null) {
                         GameEvents.TutorialSignal.Invoke(true, releaseText);
                         isShown = true;
                         SetSlowMotionActive(true);

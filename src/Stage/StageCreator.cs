@@ -78,8 +78,7 @@ namespace RopeSwinger.Stage
             // downward.
             var initialX = initialPreset.Size.x / 2f;
             var initialY = initialPreset.EntrancePosition.y + initialPreset.EntranceHeight / 2f;
-            var position = new Vector2(initialX, -initialY) * wallSize;
-            return position;
+            return new Vector2(initialX, -initialY) * wallSize;
         }
 
         /// <summary>

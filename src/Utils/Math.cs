@@ -17,9 +17,7 @@ namespace RopeSwinger.Utils
             float vel = velocity.magnitude;
             // Degrees per second from speed and radius: speed 2π with radius 1 gives 360. The
             // result is never negative.
-            float positiveResult = vel * 360f / (radius * Mathf.PI * 2f);
-
-            return positiveResult;
+            return vel * 360f / (radius * Mathf.PI * 2f);
         }
 
         public static Vector2 AngularVelocityToLinearVelocity(float radius, float angularVelocity, float angle)
@@ -47,9 +45,7 @@ namespace RopeSwinger.Utils
             var v1Mag = v1.magnitude;
             // Only v1's length divides dot, so baseVector is taken as unit length. Acos gives
             // 0..180 with no sign.
-            var angle = Mathf.Acos(dot / v1Mag) * Mathf.Rad2Deg;
-
-            return angle;
+            return Mathf.Acos(dot / v1Mag) * Mathf.Rad2Deg;
         }
 
         public static float GetAngleForRopeGun(Vector2 originPoint, Vector2 destPoint)

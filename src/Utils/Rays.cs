@@ -12,12 +12,11 @@ namespace RopeSwinger.Utils
 
             if (hit.transform != null)
             {
-                HitInfo objInfo = new HitInfo()
+                return new HitInfo()
                 {
                     Target = hit.transform,
                     ContactPoint = hit.point
                 };
-                return objInfo;
             }
             // A miss yields a zero contact point with no target.
             return new HitInfo()
@@ -35,8 +34,7 @@ namespace RopeSwinger.Utils
 
             // Midpoint of both contacts: (2,4) and (6,0) give (4,2). A miss counts as (0,0), so
             // (2,4) with a miss gives (1,2).
-            var val = (leftHitInfo.ContactPoint + rightHitInfo.ContactPoint) / 2;
-            return val;
+            return (leftHitInfo.ContactPoint + rightHitInfo.ContactPoint) / 2;
         }
     }
 
