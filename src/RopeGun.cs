@@ -21,8 +21,7 @@ namespace RopeSwinger
 
         private void Awake() => presenter = GetComponent<RopePresenter>();
 
-        public void UpdateGun
-            (Vector2 origin)
+        public void UpdateGun(Vector2 origin)
         {
             RedrawRopeLine(origin);
 

@@ -25,7 +25,7 @@ namespace RopeSwinger.Utils
             // deeper descendants keep their own state.
             obj.gameObject.SetActive(true);
             for (int i = 0; i < obj.transform.childCount; i++)
-                (obj.transform.GetChild(i)).gameObject.SetActive(true);
+                obj.transform.GetChild(i).gameObject.SetActive(true);
             return obj;
         }
         
