@@ -104,12 +104,10 @@ namespace UnityEngine
     public class Gradient
     {
         public GradientColorKey[] colorKeys { get; private set; } = new GradientColorKey[0];
-        private GradientAlphaKey[] alphas = new GradientAlphaKey[0];
 
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {
             this.colorKeys = colorKeys.ToArray();
-            alphas = alphaKeys.ToArray();
         }
     }
 
